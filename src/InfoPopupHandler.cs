@@ -1,6 +1,5 @@
 using System.Collections;
 using IceEngine;
-using IceEngine.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using System.Collections;
-using NorvaDex;
+using IceEngine;
 
 
 /// <summary>

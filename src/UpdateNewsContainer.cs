@@ -1,4 +1,4 @@
-using NorvaDex;
+using IceEngine;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NorvaDex;
+using IceEngine;
 using System.Collections;
 using UnityEngine.Serialization;
 

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NorvaDex;
+using IceEngine;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using GameSettingsEnumerations;
 using VRTK;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Left hand: raises the jig with a lift gesture and steers depth with the pad or stick.

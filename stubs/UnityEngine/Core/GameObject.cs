@@ -1,0 +1,126 @@
+// Stand-in for Unity's GameObject (UnityEngine): component list, activation with messages, Find by name/path/tag.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+namespace UnityEngine;
+public sealed class GameObject : Object
+{
+	static readonly List<GameObject> s_Live = new();
+	internal static int s_Building;
+	internal readonly List<Component> m_Components = new();
+	internal bool m_Active = true, m_Asset, m_DontDestroy;
+	public string tag = "Untagged";
+	public int layer;
+	public GameObject() : this("New Game Object") { }
+	public GameObject(string name)
+	{
+		m_Name = name;
+		m_Components.Add(new Transform { m_GameObject = this });
+		m_Asset = s_Building > 0;
+		if (!m_Asset) s_Live.Add(this);
+	}
+	public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
+	internal static GameObject[] Live() => s_Live.ToArray();
+	internal void MakeLive() { m_Asset = false; s_Live.Add(this); }
+	internal static void Unlist(GameObject go) => s_Live.Remove(go);
+	public Transform transform => (Transform)m_Components[0];
+	public GameObject gameObject => this;
+	public bool activeSelf => m_Active;
+	public bool activeInHierarchy { get { var p = transform.parent; return m_Active && (p is null || p.gameObject.activeInHierarchy); } }
+	public void SetActive(bool value)
+	{
+		if (value == m_Active) return;
+		bool before = activeInHierarchy;
+		m_Active = value;
+		if (!m_Asset && before != activeInHierarchy) Messages.TreeActivated(this, !before);
+	}
+	public bool CompareTag(string t) => tag == t;
+	public Component AddComponent(Type type)
+	{
+		if (typeof(Transform).IsAssignableFrom(type))
+		{
+			if (type == typeof(RectTransform) && !(transform is RectTransform)) transform.ReplaceWith(new RectTransform());
+			return transform;
+		}
+		foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+			foreach (var t in new[] { r.m_Type0, r.m_Type1 })
+				if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+		var c = (Component)Activator.CreateInstance(type, true);
+		c.m_GameObject = this;
+		m_Components.Add(c);
+		if (!m_Asset && activeInHierarchy) Messages.Awaken(c);
+		return c;
+	}
+	public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+	public Component GetComponent(Type type) => m_Components.FirstOrDefault(type.IsInstanceOfType);
+	public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+	public Component[] GetComponents(Type type) => m_Components.Where(type.IsInstanceOfType).ToArray();
+	public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
+	internal IEnumerable<GameObject> Tree(bool includeInactive)
+	{
+		if (!includeInactive && !activeInHierarchy) yield break;
+		yield return this;
+		foreach (var ch in transform.m_Children.ToArray())
+			foreach (var g in ch.gameObject.Tree(includeInactive)) yield return g;
+	}
+	public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
+	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
+	public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+	public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+	public Component GetComponentInParent(Type type)
+	{
+		for (var t = transform; t is not null; t = t.parent)
+			if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(type) != null) return t.gameObject.GetComponent(type);
+		return null;
+	}
+	public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
+	public static GameObject Find(string name)
+	{
+		bool rooted = name.StartsWith("/");
+		var segs = name.Trim('/').Split('/');
+		return s_Live.FirstOrDefault(g => g.activeInHierarchy && PathMatch(g.transform, segs, rooted));
+	}
+	static bool PathMatch(Transform t, string[] segs, bool rooted)
+	{
+		for (int i = segs.Length - 1; i >= 0; i--, t = t.parent)
+			if (t is null || t.name != segs[i]) return false;
+		return !rooted || t is null;
+	}
+	public static GameObject[] FindGameObjectsWithTag(string tag) => s_Live.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+	public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+	public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+}
+public class Component : Object
+{
+	internal GameObject m_GameObject;
+	internal bool m_Awoken, m_Started;
+	public GameObject gameObject => m_GameObject;
+	public Transform transform => m_GameObject?.transform;
+	public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+	public bool CompareTag(string t) => m_GameObject.tag == t;
+	public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
+	public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+	public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
+	public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+	public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentInChildren(type, includeInactive);
+	public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+	public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentsInChildren(type, includeInactive);
+	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+	public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
+	public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
+}
+public class Behaviour : Component
+{
+	internal bool m_Enabled = true;
+	public bool enabled
+	{
+		get { return m_Enabled; }
+		set
+		{
+			if (m_Enabled == value) return;
+			m_Enabled = value;
+			if (m_Awoken && !m_GameObject.m_Asset && m_GameObject.activeInHierarchy) Messages.Send(this, value ? "OnEnable" : "OnDisable");
+		}
+	}
+	public bool isActiveAndEnabled => m_Enabled && m_GameObject is not null && m_GameObject.activeInHierarchy;
+}

@@ -1,0 +1,73 @@
+// Stand-in for Unity's Input and KeyCode (UnityEngine): key and mouse state fed by the host, edges for one frame.
+using System;
+using System.Collections.Generic;
+namespace UnityEngine;
+public static class Input
+{
+	static HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_DownNext = new HashSet<KeyCode>(), s_UpNext = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+	static readonly Dictionary<string, float> s_Axes = new();
+	public static Vector3 mousePosition { get; private set; }
+	public static void SetKey(KeyCode key, bool down)
+	{
+		if (down) { if (s_Held.Add(key)) s_DownNext.Add(key); }
+		else if (s_Held.Remove(key)) s_UpNext.Add(key);
+	}
+	public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
+	public static void SetMousePosition(Vector3 position) => mousePosition = position;
+	public static void SetAxis(string axisName, float value) => s_Axes[axisName] = value;
+	internal static void BeginFrame()
+	{
+		s_Down = s_DownNext; s_Up = s_UpNext;
+		s_DownNext = new HashSet<KeyCode>(); s_UpNext = new HashSet<KeyCode>();
+	}
+	internal static void Reset()
+	{
+		s_Held.Clear(); s_DownNext.Clear(); s_UpNext.Clear(); s_Down.Clear(); s_Up.Clear(); s_Axes.Clear();
+		mousePosition = Vector3.zero;
+	}
+	static KeyCode Parse(string name)
+	{
+		name = name.Replace(" ", "");
+		if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
+		if (name.StartsWith("[") && name.EndsWith("]") && name.Length == 3 && char.IsDigit(name[1])) return KeyCode.Keypad0 + (name[1] - '0');
+		if (name == "enter") return KeyCode.Return;
+		if (name.EndsWith("ctrl")) name = name.Replace("ctrl", "control");
+		KeyCode k;
+		if (!Enum.TryParse(name, true, out k)) throw new ArgumentException("Input Key named: " + name + " is unknown");
+		return k;
+	}
+	public static bool GetKey(KeyCode key) => s_Held.Contains(key) || s_Down.Contains(key);
+	public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
+	public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
+	public static bool GetKey(string name) => GetKey(Parse(name));
+	public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
+	public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
+	public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+	public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+	public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+	public static float GetAxis(string axisName) { float v; return s_Axes.TryGetValue(axisName, out v) ? v : 0f; }
+	public static bool anyKey => s_Held.Count > 0 || s_Down.Count > 0;
+	public static bool anyKeyDown => s_Down.Count > 0;
+}
+public enum KeyCode
+{
+	None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+	Exclaim = 33, DoubleQuote = 34, Hash = 35, Dollar = 36, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41,
+	Asterisk = 42, Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+	Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+	Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64,
+	LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
+	A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+	Delete = 127,
+	Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+	KeypadPeriod = 266, KeypadDivide = 267, KeypadMultiply = 268, KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271, KeypadEquals = 272,
+	UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
+	F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15,
+	Numlock = 300, CapsLock = 301, ScrollLock = 302, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
+	RightAlt = 307, LeftAlt = 308, RightCommand = 309, RightApple = 309, LeftCommand = 310, LeftApple = 310, LeftWindows = 311, RightWindows = 312,
+	AltGr = 313, Help = 315, Print = 316, SysReq = 317, Break = 318, Menu = 319,
+	Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+	JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5, JoystickButton6, JoystickButton7,
+	JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15,
+	JoystickButton16, JoystickButton17, JoystickButton18, JoystickButton19
+}
