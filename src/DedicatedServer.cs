@@ -23,6 +23,7 @@ public class DedicatedServer : MonoBehaviour
 	{
 		//Embed a UI-free textfield interface
 		this.serverConsole = this.gameObject.AddComponent<ServerConsole>();
+		this.serverConsole.OnInputText += Input_OnInputText;
 
 		//Check commandline args to configure before loading
 		try

@@ -93,6 +93,7 @@ public class Game : MonoBehaviour
         {
             achievementManager = gameObject.AddComponent<SteamAchievementManager>();
             gameObject.AddComponent<SteamServerManager>();
+            SteamLeaderboards.Initialize();
         }
         else
         {

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CustomizationSkin : CustomizationObject
+{
+    public FishermanSkin skin;
+}

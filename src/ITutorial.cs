@@ -1,0 +1,6 @@
+/// <summary>
+/// A running tutorial (Game.ActiveTutorial).
+/// </summary>
+public interface ITutorial
+{
+}
