@@ -43,9 +43,10 @@ public class DataManager
     public void Load()
     {
         BinaryStorage storage = Open();
+        // The player's money is loaded first: Configure's version check rebuilds records from it.
+        UserPlayerConfigure.Instance.Load(storage);
         Configure.Instance.Load(storage);
         SettingsAudio.ApplyVolumes();
-        UserPlayerConfigure.Instance.Load(storage);
         TournamentDataManager.Instance.Load(storage);
         loaded = true;
     }
@@ -53,8 +54,9 @@ public class DataManager
     public void Save()
     {
         BinaryStorage storage = Open();
-        Configure.Instance.Save(storage);
+        // The player's hand goes into PlayerPrefs, which Configure.Save writes to disk.
         UserPlayerConfigure.Instance.Save(storage);
+        Configure.Instance.Save(storage);
         TournamentDataManager.Instance.Save(storage);
     }
 }

@@ -134,6 +134,10 @@ public class PlayerSettingsScene : GameScreen {
 
         //Save hand-index
         UserPlayerConfigure.Instance.LeftHanded = leftHanded;
+        string oldName = UserPlayerConfigure.UserName;
+        UserPlayerConfigure.UserName = input.text;
+        if (oldName != input.text && onPlayerNameChange != null)
+            onPlayerNameChange(oldName, input.text);
 
         DataManager.Instance.Save();
 

@@ -150,16 +150,16 @@ public class UserPlayerConfigure
 				UserInventory.EquipItem (string.IsNullOrEmpty (itemID) ? ItemManager.Instance.GetItemID (ItemManager.TYPE_DRILL, 1) : itemID);
 
 				itemID = storage.ReadString ();
-				UserInventory.EquipItem (string.IsNullOrEmpty (itemID) ? ItemManager.Instance.GetItemID (ItemManager.TYPE_ROD, 1) : itemID);
-
-				itemID = storage.ReadString ();
-				UserInventory.EquipItem (string.IsNullOrEmpty (itemID) ? ItemManager.Instance.GetItemID (ItemManager.TYPE_HOOK, 1) : itemID);
-
-				itemID = storage.ReadString ();
 				UserInventory.EquipItem (string.IsNullOrEmpty (itemID) ? ItemManager.Instance.GetItemID (ItemManager.TYPE_JIG, 1) : itemID);
 
 				itemID = storage.ReadString ();
+				UserInventory.EquipItem (string.IsNullOrEmpty (itemID) ? ItemManager.Instance.GetItemID (ItemManager.TYPE_ROD, 1) : itemID);
+
+				itemID = storage.ReadString ();
 				UserInventory.EquipItem (string.IsNullOrEmpty (itemID) ? ItemManager.Instance.GetItemID (ItemManager.TYPE_LURE, 1) : itemID);
+
+				itemID = storage.ReadString ();
+				UserInventory.EquipItem (string.IsNullOrEmpty (itemID) ? ItemManager.Instance.GetItemID (ItemManager.TYPE_HOOK, 1) : itemID);
 			}
 		} catch (System.Exception e) {
 			Debug.LogError ("Failed to load inventory."+e.StackTrace);
