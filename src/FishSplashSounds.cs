@@ -13,7 +13,7 @@ public class FishSplashSounds : MonoBehaviour {
 
     public void PlayOneShot() {
 
-        source.PlayOneShot(mediumFish[UnityEngine.Random.Range(0, smallFish.Length)]);
+        source.PlayOneShot(mediumFish[UnityEngine.Random.Range(0, mediumFish.Length)]);
 
     }
 

@@ -191,7 +191,7 @@ public class SchoolOfFish : MonoBehaviour {
             if (schools[i] == school)
             {
                 disabledIndexes.Remove(i);
-                enabledIndexes.Add(i);
+                if (!enabledIndexes.Contains(i)) enabledIndexes.Add(i);
                 break;
             }
         }
