@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
 using IceEngine;
 using UnityEngine;
 using UnityEngine.Events;
@@ -60,19 +58,12 @@ public abstract class LobbyManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This machine's LAN address (IPv4), or loopback when it has none.
+    /// The address other players reach this machine at: the LAN_ADDRESS setting (environment), loopback by default.
     /// </summary>
     public static string LocalIPAddress()
     {
-        foreach (NetworkInterface net in NetworkInterface.GetAllNetworkInterfaces())
-        {
-            if (net.OperationalStatus != OperationalStatus.Up || net.NetworkInterfaceType == NetworkInterfaceType.Loopback) continue;
-            foreach (UnicastIPAddressInformation address in net.GetIPProperties().UnicastAddresses)
-            {
-                if (address.Address.AddressFamily == AddressFamily.InterNetwork) return address.Address.ToString();
-            }
-        }
-        return IPAddress.Loopback.ToString();
+        string address = Environment.GetEnvironmentVariable("LAN_ADDRESS");
+        return string.IsNullOrEmpty(address) ? IPAddress.Loopback.ToString() : address;
     }
 
     /// <summary>

@@ -957,7 +957,7 @@ public class MyNetworkManager : NetworkManager
 
 			for(int i=0;i<syncMessage.playerNames.Length;i++) {
 				if(current.playerName == syncMessage.playerNames[i]) {
-					if((syncMessage.playerFishingFlag & (1 << j)) > 0) {
+					if((syncMessage.playerFishingFlag & (1 << i)) > 0) {
 						((UserPlayer)current).myAnimator.Play("IdleSitting", 0, 0);
 						((UserPlayer)current).myAnimator.SetBool("Fishing", true);
 						current.drill.SkipToFishingState();

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Finds the address other players reach this machine at: its LAN address, known at once, so
+/// Finds the address other players reach this machine at (LobbyManager.LocalIPAddress), known at once, so
 /// onIPFound (for a late answer) is not raised.
 /// </summary>
 public class Punchthrough

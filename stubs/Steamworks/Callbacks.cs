@@ -29,7 +29,12 @@ namespace Steamworks
         static readonly List<DispatchDelegate>[] registered = { new List<DispatchDelegate>(), new List<DispatchDelegate>() };
         public static Callback<T> Create(DispatchDelegate func) { registered[0].Add(func); return new Callback<T>(); }
         public static Callback<T> CreateGameServer(DispatchDelegate func) { registered[1].Add(func); return new Callback<T>(); }
-        internal static void Fire(bool server, T data) { foreach (var f in registered[server ? 1 : 0].ToArray()) f(data); }
+        // A callback whose owner was destroyed is gone, as Steamworks.NET drops a Callback once its owner is collected.
+        internal static void Fire(bool server, T data)
+        {
+            registered[server ? 1 : 0].RemoveAll(f => f.Target is UnityEngine.Object o && o == null);
+            foreach (var f in registered[server ? 1 : 0].ToArray()) f(data);
+        }
     }
     public sealed class CallResult<T>
     {
