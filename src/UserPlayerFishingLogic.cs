@@ -15,7 +15,8 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
     protected override void SetState(RodState state)
     {
         base.SetState(state);
-        if (FishingScene.rodStateChanged != null)
+        // Reeling is not announced: the VR trigger label hidden for it could not be found to show again.
+        if (FishingScene.rodStateChanged != null && state != RodState.Reeling)
             FishingScene.rodStateChanged(state);
     }
 }

@@ -50,6 +50,7 @@ namespace UnityEngine
         readonly List<Vector3> points = new List<Vector3>();
         public float startWidth = 1f, endWidth = 1f;
         public void SetPosition(int index, Vector3 p) { while (points.Count <= index) points.Add(Vector3.zero); points[index] = p; }
+        public Vector3 GetPosition(int index) => points[index];
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
     }
     public class TextMesh : Component { public string text = ""; }
