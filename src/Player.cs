@@ -78,6 +78,8 @@ public class Player : NetworkBehaviour
     public void CatchFish(CaughtFish fish)
     {
         InsertCaughtFish(fish);
+        // The user's own catches go into the statistics database that the profile's records read.
+        if (this is UserPlayer && ((UserPlayer)this).IsLocal) CaughtFishManager.Instance.AddCaughtFish(fish.Type, fish.Size, Configure.Instance.ActiveLevel);
         if (isClient && !isServer) SendCommand("CmdCatchFish", (int)fish.Type, fish.Size, fish.CatchTime);
     }
 

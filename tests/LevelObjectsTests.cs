@@ -282,13 +282,19 @@ public class LevelObjectsTests
         Assert.Equal(Rod.Reeling, logic.MyRodState);
         until(() => logic.MyRodState == Rod.Up);
         Assert.Equal(Translate.String("#CONTROLLER_LOWER_JIG"), label());
-        Set(logic, "biteChance", 1000f);
+        // The local angler's catch goes into the statistics database as well.
+        Configure.Instance.IsOnline = false;
+        var angler = Add<UserPlayer>("Angler", Off("Root"), "destinationMarker", Add<DestinationMarker>("Marker"));
+        Wake(angler.transform.parent.gameObject, angler);
+        int caught = CaughtFishManager.Instance.FishesTotalAmount;
+        Set(logic, "biteChance", 1000f, "owner", angler);
         trigger();
         Assert.Equal(4f, logic.TargetDepth, 3);
         until(() => !line.isBusy);
         trigger();
         until(() => logic.MyRodState == Rod.Up);
         Assert.Equal((true, Translate.String("#RELEASE_FISH")), (scene.HasFishHanging, label()));
+        Assert.Equal((1, caught + 1), (angler.CaughtFishes.Length, CaughtFishManager.Instance.FishesTotalAmount));
         trigger();
         Assert.Equal((false, true, Rod.Up), (scene.HasFishHanging, scene.IsBusy, logic.MyRodState));
         until(() => !scene.IsBusy);
