@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using SQLite4Unity3d;
 using UnityEngine;
 
@@ -35,13 +36,14 @@ public class DatabaseConnection
     }
 
     /// <summary>
-    /// Deletes the rows of every table; the tables stay.
+    /// Deletes the rows of every table, each through the game class it is made from; the tables stay.
     /// </summary>
     public void ClearDB()
     {
         foreach (TableName table in Connection.Query<TableName>("SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%'"))
         {
-            Connection.Execute("DELETE FROM \"" + table.name.Replace("\"", "\"\"") + "\"");
+            System.Type type = typeof(DatabaseConnection).Assembly.GetTypes().FirstOrDefault(t => t.Name == table.name);
+            if (type != null) Connection.DeleteAll(Connection.GetMapping(type));
         }
     }
 }

@@ -1,4 +1,4 @@
-// Replacement for the maker's engine library (IceEngine), which cannot be had: music and sound effects through AudioSources.
+// Replacement for the maker's engine library (IceEngine), which cannot be had: the sound manager object and the music volume.
 using UnityEngine;
 
 namespace IceEngine
@@ -6,30 +6,11 @@ namespace IceEngine
     public class SoundManager : MonoBehaviour
     {
         public static SoundManager Instance { get; private set; }
-        static float musicVolume = 1f;
-        AudioSource music;
-        AudioSource effects;
-
-        public static float MusicVolume
-        {
-            get { return musicVolume; }
-            set
-            {
-                musicVolume = value;
-                if (Instance != null)
-                {
-                    Instance.music.volume = value;
-                }
-            }
-        }
+        public static float MusicVolume { get; set; } = 1f;
 
         void Awake()
         {
             Instance = this;
-            music = gameObject.AddComponent<AudioSource>();
-            music.loop = true;
-            music.volume = musicVolume;
-            effects = gameObject.AddComponent<AudioSource>();
         }
 
         void OnDestroy()
@@ -38,26 +19,6 @@ namespace IceEngine
             {
                 Instance = null;
             }
-        }
-
-        public void PlayMusic(AudioClip clip)
-        {
-            if (music.clip == clip && music.isPlaying)
-            {
-                return;
-            }
-            music.clip = clip;
-            music.Play();
-        }
-
-        public void StopMusic()
-        {
-            music.Stop();
-        }
-
-        public void PlaySound(AudioClip clip)
-        {
-            effects.PlayOneShot(clip);
         }
     }
 }

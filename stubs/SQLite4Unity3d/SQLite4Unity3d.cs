@@ -20,11 +20,8 @@ namespace SQLite4Unity3d
         }
         public int CreateTable<T>() { Map(typeof(T)); return (int)base.CreateTable<T>(); }
         public new int Insert(object obj) { Map(obj.GetType()); return base.Insert(obj); }
-        public new TableQuery<T> Table<T>() where T : new() { Map(typeof(T)); return base.Table<T>(); }
         public new System.Collections.Generic.List<T> Query<T>(string query, params object[] args) where T : new() { Map(typeof(T)); return base.Query<T>(query, args); }
     }
     public class PrimaryKeyAttribute : SQLite.PrimaryKeyAttribute { }
     public class AutoIncrementAttribute : SQLite.AutoIncrementAttribute { }
-    public class TableAttribute : SQLite.TableAttribute { public TableAttribute(string name) : base(name) { } }
-    public class IgnoreAttribute : SQLite.IgnoreAttribute { }
 }

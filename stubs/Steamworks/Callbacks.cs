@@ -43,7 +43,6 @@ namespace Steamworks
         APIDispatchDelegate func;
         ulong handle;
         public static CallResult<T> Create(APIDispatchDelegate func = null) => new CallResult<T> { func = func };
-        public bool IsActive() => handle != 0;
         public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)
         {
             Cancel();

@@ -48,8 +48,6 @@ namespace Steamworks
         public static void ClearRichPresence() => Local.Presence.Clear();
         public static string GetFriendRichPresence(CSteamID id, string key) => id == Local.User && Local.Presence.TryGetValue(key, out var v) ? v : "";
         public static int GetSmallFriendAvatar(CSteamID id) => Local.Avatar(id, 32);
-        public static int GetMediumFriendAvatar(CSteamID id) => Local.Avatar(id, 64);
-        public static int GetLargeFriendAvatar(CSteamID id) => Local.Avatar(id, 184);
     }
     public static class SteamUtils
     {

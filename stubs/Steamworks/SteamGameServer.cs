@@ -9,11 +9,10 @@ namespace Steamworks
         internal static Server Current;
         internal CSteamID Id;
         internal uint Ip;
-        internal ushort GamePort, QueryPort;
         internal EServerMode Mode;
-        internal int Version, MaxPlayers, Bots;
-        internal string ModDir = "", Product = "", Description = "", Tags = "", Name = "", Map = "";
-        internal bool Password, Dedicated, LoggedOn, Heartbeats;
+        internal int Version, MaxPlayers;
+        internal string Description = "", Tags = "", Name = "", Map = "";
+        internal bool LoggedOn, Heartbeats;
         internal readonly Dictionary<ulong, Guid> Sessions = new Dictionary<ulong, Guid>();
     }
     internal static class Auth
@@ -98,13 +97,6 @@ namespace Steamworks
             return true;
         }
         internal static bool Accept(bool server, CSteamID remote) => accepted.Add((Me(server), remote.m_SteamID)) || true;
-        internal static bool Close(bool server, CSteamID remote)
-        {
-            accepted.Remove((Me(server), remote.m_SteamID));
-            requested.Remove((Me(server), remote.m_SteamID));
-            Box(Me(server)).RemoveAll(p => p.From == remote);
-            return true;
-        }
     }
     public static class GameServer
     {
@@ -112,7 +104,7 @@ namespace Steamworks
         {
             int.TryParse(pchVersionString.Replace(".", ""), out int version);
             var id = new CSteamID((1UL << 56) | (4UL << 52) | (ulong)Random.Shared.NextInt64(1, uint.MaxValue));
-            Server.Current = new Server { Id = id, Ip = unIP, GamePort = usGamePort, QueryPort = usQueryPort, Mode = eServerMode, Version = version };
+            Server.Current = new Server { Id = id, Ip = unIP, Mode = eServerMode, Version = version };
             return true;
         }
         public static void Shutdown() => Server.Current = null;
@@ -121,16 +113,16 @@ namespace Steamworks
     public static class SteamGameServer
     {
         static Server S => Server.Current;
-        public static void SetModDir(string value) => S.ModDir = value;
-        public static void SetProduct(string value) => S.Product = value;
+        public static void SetModDir(string value) { }
+        public static void SetProduct(string value) { }
         public static void SetGameDescription(string value) => S.Description = value;
         public static void SetGameTags(string value) => S.Tags = value;
         public static void SetServerName(string value) => S.Name = value;
         public static void SetMapName(string value) => S.Map = value;
         public static void SetMaxPlayerCount(int value) => S.MaxPlayers = value;
-        public static void SetBotPlayerCount(int value) => S.Bots = value;
-        public static void SetPasswordProtected(bool value) => S.Password = value;
-        public static void SetDedicatedServer(bool value) => S.Dedicated = value;
+        public static void SetBotPlayerCount(int value) { }
+        public static void SetPasswordProtected(bool value) { }
+        public static void SetDedicatedServer(bool value) { }
         public static void EnableHeartbeats(bool value) => S.Heartbeats = value;
         public static void LogOnAnonymous()
         {
@@ -159,7 +151,6 @@ namespace Steamworks
         public static bool IsP2PPacketAvailable(out uint size, int nChannel = 0) => P2P.Available(false, out size, nChannel);
         public static bool ReadP2PPacket(byte[] dest, uint cubDest, out uint size, out CSteamID remote, int nChannel = 0) => P2P.Read(false, dest, cubDest, out size, out remote, nChannel);
         public static bool AcceptP2PSessionWithUser(CSteamID remote) => P2P.Accept(false, remote);
-        public static bool CloseP2PSessionWithUser(CSteamID remote) => P2P.Close(false, remote);
     }
     public static class SteamGameServerNetworking
     {
@@ -167,6 +158,5 @@ namespace Steamworks
         public static bool IsP2PPacketAvailable(out uint size, int nChannel = 0) => P2P.Available(true, out size, nChannel);
         public static bool ReadP2PPacket(byte[] dest, uint cubDest, out uint size, out CSteamID remote, int nChannel = 0) => P2P.Read(true, dest, cubDest, out size, out remote, nChannel);
         public static bool AcceptP2PSessionWithUser(CSteamID remote) => P2P.Accept(true, remote);
-        public static bool CloseP2PSessionWithUser(CSteamID remote) => P2P.Close(true, remote);
     }
 }

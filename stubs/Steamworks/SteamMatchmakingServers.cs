@@ -6,22 +6,15 @@ namespace Steamworks
 {
     public struct servernetadr_t
     {
-        ushort m_usConnectionPort, m_usQueryPort;
-        uint m_unIP;
-        public void Init(uint ip, ushort usQueryPort, ushort usConnectionPort) { m_unIP = ip; m_usQueryPort = usQueryPort; m_usConnectionPort = usConnectionPort; }
+        internal uint m_unIP;
         public uint GetIP() { return m_unIP; }
-        public ushort GetConnectionPort() { return m_usConnectionPort; }
-        public ushort GetQueryPort() { return m_usQueryPort; }
     }
     public class gameserveritem_t
     {
         public servernetadr_t m_NetAdr;
-        public int m_nPing, m_nPlayers, m_nMaxPlayers, m_nBotPlayers, m_nServerVersion;
-        public uint m_nAppID;
-        public bool m_bPassword, m_bSecure;
+        public int m_nPing, m_nMaxPlayers, m_nServerVersion;
         public CSteamID m_steamID;
-        internal string m_szGameDir, m_szMap, m_szGameDescription, m_szServerName, m_szGameTags;
-        public string GetGameDir() { return m_szGameDir; }
+        internal string m_szMap, m_szGameDescription, m_szServerName, m_szGameTags;
         public string GetMap() { return m_szMap; }
         public string GetGameDescription() { return m_szGameDescription; }
         public string GetServerName() { return m_szServerName; }
@@ -33,12 +26,10 @@ namespace Steamworks
         public delegate void ServerFailedToRespond(HServerListRequest hRequest, int iServer);
         public delegate void RefreshComplete(HServerListRequest hRequest, EMatchMakingServerResponse response);
         internal readonly ServerResponded responded;
-        internal readonly ServerFailedToRespond failed;
         internal readonly RefreshComplete complete;
         public ISteamMatchmakingServerListResponse(ServerResponded onServerResponded, ServerFailedToRespond onServerFailedToRespond, RefreshComplete onRefreshComplete)
         {
             responded = onServerResponded;
-            failed = onServerFailedToRespond;
             complete = onRefreshComplete;
         }
     }
@@ -49,12 +40,12 @@ namespace Steamworks
         public static HServerListRequest RequestInternetServerList(AppId_t iApp, MatchMakingKeyValuePair_t[] filters, uint nFilters, ISteamMatchmakingServerListResponse response)
         {
             Server s = Server.Current;
-            return Request(iApp, s != null && s.LoggedOn && s.Heartbeats ? s : null, response);
+            return Request(s != null && s.LoggedOn && s.Heartbeats ? s : null, response);
         }
-        public static HServerListRequest RequestLANServerList(AppId_t iApp, ISteamMatchmakingServerListResponse response) => Request(iApp, Server.Current, response);
-        static HServerListRequest Request(AppId_t app, Server s, ISteamMatchmakingServerListResponse response)
+        public static HServerListRequest RequestLANServerList(AppId_t iApp, ISteamMatchmakingServerListResponse response) => Request(Server.Current, response);
+        static HServerListRequest Request(Server s, ISteamMatchmakingServerListResponse response)
         {
-            gameserveritem_t[] items = s == null ? new gameserveritem_t[0] : new[] { Item(s, app) };
+            gameserveritem_t[] items = s == null ? new gameserveritem_t[0] : new[] { Item(s) };
             lists.Add(items);
             int id = lists.Count;
             pending.Add(id);
@@ -67,15 +58,14 @@ namespace Steamworks
             });
             return h;
         }
-        static gameserveritem_t Item(Server s, AppId_t app)
+        static gameserveritem_t Item(Server s)
         {
             var item = new gameserveritem_t
             {
-                m_nPlayers = s.Sessions.Count, m_nMaxPlayers = s.MaxPlayers, m_nBotPlayers = s.Bots, m_nServerVersion = s.Version, m_nAppID = app.m_AppId,
-                m_bPassword = s.Password, m_bSecure = s.Mode == EServerMode.eServerModeAuthenticationAndSecure, m_steamID = s.Id,
-                m_szGameDir = s.ModDir, m_szMap = s.Map, m_szGameDescription = s.Description, m_szServerName = s.Name, m_szGameTags = s.Tags
+                m_nMaxPlayers = s.MaxPlayers, m_nServerVersion = s.Version, m_steamID = s.Id,
+                m_szMap = s.Map, m_szGameDescription = s.Description, m_szServerName = s.Name, m_szGameTags = s.Tags
             };
-            item.m_NetAdr.Init(s.Ip != 0 ? s.Ip : 0x7F000001, s.QueryPort, s.GamePort);
+            item.m_NetAdr.m_unIP = s.Ip != 0 ? s.Ip : 0x7F000001;
             return item;
         }
         public static gameserveritem_t GetServerDetails(HServerListRequest hRequest, int iServer) => lists[(int)hRequest.m_HServerListRequest - 1][iServer];

@@ -5,7 +5,6 @@ using System.Linq;
 namespace UnityEngine;
 public enum LogType { Error, Assert, Warning, Log, Exception }
 public enum StackTraceLogType { None, ScriptOnly, Full }
-public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, Android = 11, LinuxPlayer = 13 }
 public static class Application
 {
 	public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -21,16 +20,11 @@ public static class Application
 		}
 	}
 	public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
-	public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-	public static bool isEditor => false;
-	public static bool isMobilePlatform => false;
 	public static string version { get { var v = System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version; return v == null ? "1.0" : v.Major + "." + v.Minor; } }
 	public static int targetFrameRate { get; set; } = -1;
-	public static bool runInBackground { get; set; }
 	internal static readonly StackTraceLogType[] s_Trace = { StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly };
 	public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) => s_Trace[(int)logType] = stackTraceType;
 	public static void Quit() => EngineLoop.QuitRequested = true;
-	public static void OpenURL(string url) => Debug.Log("[OpenURL] " + url);
 	internal static void Emit(string message, string trace, LogType type) => logMessageReceived?.Invoke(message, trace, type);
 }
 public static class Debug
@@ -43,16 +37,8 @@ public static class Debug
 		Application.Emit(text, trace, type);
 	}
 	public static void Log(object message) => Write(LogType.Log, message);
-	public static void Log(object message, Object context) => Write(LogType.Log, message);
 	public static void LogWarning(object message) => Write(LogType.Warning, message);
 	public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
 	public static void LogError(object message) => Write(LogType.Error, message);
-	public static void LogError(object message, Object context) => Write(LogType.Error, message);
 	public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, string.Join("\n", (exception.StackTrace ?? "").Split('\n').TakeWhile(l => !l.Contains(" System.Reflection.") && !l.Contains("InvokeStub_"))));
-	public static void LogException(Exception exception, Object context) => LogException(exception);
-	public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-	public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-	public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-	public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
-	public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
 }

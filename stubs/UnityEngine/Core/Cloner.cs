@@ -89,7 +89,7 @@ internal static class Cloner
 		}
 		return g;
 	}
-	internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+	internal static Object Instantiate(Object original, Vector3? pos, Quaternion? rot)
 	{
 		if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
 		var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -115,9 +115,7 @@ internal static class Cloner
 		}
 		root.m_Name = srcGo.m_Name + "(Clone)";
 		var rt = root.transform;
-		if (parent is not null) { rt.m_Parent = parent; parent.m_Children.Add(rt); }
-		if (pos.HasValue) { rt.position = pos.Value; rt.rotation = rot.Value; }
-		else if (worldStays || parent is null) { rt.position = srcGo.transform.position; rt.rotation = srcGo.transform.rotation; }
+		rt.position = pos ?? srcGo.transform.position; rt.rotation = rot ?? srcGo.transform.rotation;
 		foreach (var g in root.Tree(true)) g.MakeLive();
 		if (root.activeInHierarchy) Messages.TreeActivated(root, true);
 		return (Object)map[original];

@@ -6,8 +6,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine;
 public static class EngineLoop
 {
-	internal class Timer { public MonoBehaviour owner; public string method; public float at, repeat; }
-	internal static readonly List<Timer> s_Invokes = new();
 	static readonly List<KeyValuePair<Object, float>> s_Destroys = new();
 	internal static readonly List<KeyValuePair<string, Action>> s_Scenes = new();
 	internal static string s_PendingScene;
@@ -34,7 +32,6 @@ public static class EngineLoop
 		foreach (var c in Running().Where(c => c.m_Started).ToArray()) if (!c.m_Destroyed && Messages.Enabled(c)) Messages.Send(c, "Update");
 		Coroutine.RunAll(false);
 		foreach (var c in Running().Where(c => c.m_Started).ToArray()) if (!c.m_Destroyed && Messages.Enabled(c)) Messages.Send(c, "LateUpdate");
-		RunInvokes();
 		Coroutine.RunAll(true);
 		foreach (var d in s_Destroys.Where(d => d.Value <= Time.time).ToArray()) { s_Destroys.Remove(d); DestroyNow(d.Key); }
 		if (s_PendingScene != null) { var s = s_PendingScene; s_PendingScene = null; SceneManager.Load(s); }
@@ -44,17 +41,6 @@ public static class EngineLoop
 			foreach (var c in GameObject.Live().SelectMany(g => g.m_Components.ToArray()).Where(c => c.m_Awoken)) Messages.Send(c, "OnApplicationQuit");
 			PlayerPrefs.Save();
 			DestroyAll();
-		}
-	}
-	static void RunInvokes()
-	{
-		foreach (var t in s_Invokes.Where(t => t.at <= Time.time).ToArray())
-		{
-			if (t.repeat > 0f) t.at += t.repeat; else s_Invokes.Remove(t);
-			if (!t.owner) { s_Invokes.Remove(t); continue; }
-			var m = t.owner.GetType().GetMethod(t.method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-			if (m == null) Debug.LogError("Trying to Invoke method: " + t.owner.GetType().Name + "." + t.method + " couldn't be called.");
-			else try { m.Invoke(t.owner, null); } catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
 	}
 	internal static void ScheduleDestroy(Object obj, float at) => s_Destroys.Add(new KeyValuePair<Object, float>(obj, at));
@@ -98,7 +84,7 @@ public static class EngineLoop
 	{
 		DestroyAll();
 		foreach (var g in GameObject.Live()) { g.m_Destroyed = true; GameObject.Unlist(g); }
-		Coroutine.s_All.Clear(); s_Invokes.Clear(); s_Destroys.Clear(); s_Scenes.Clear();
+		Coroutine.s_All.Clear(); s_Destroys.Clear(); s_Scenes.Clear();
 		s_PendingScene = null; s_QuitSent = false; QuitRequested = false; onFrame = null;
 		SceneManager.Reset();
 		Time.Reset(); Input.Reset(); Resources.Clear(); PlayerPrefs.Clear();

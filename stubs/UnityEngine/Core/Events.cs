@@ -7,7 +7,6 @@ namespace UnityEngine.Events;
 public delegate void UnityAction();
 public delegate void UnityAction<T0>(T0 arg0);
 public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 [Serializable]
 public abstract class UnityEventBase
 {
@@ -15,14 +14,12 @@ public abstract class UnityEventBase
 	internal List<Call> m_Persistent = new();
 	internal List<Delegate> m_Listeners = new();
 	public void AddPersistentCall(Object target, MethodInfo m, object arg) { m_Persistent.Add(new Call { target = target, method = m, arg = arg }); }
-	public int GetPersistentEventCount() => m_Persistent.Count;
 	public void RemoveAllListeners() => m_Listeners.Clear();
 	internal void CopyPersistent(UnityEventBase from, Func<object, object> map)
 	{
 		m_Persistent = from.m_Persistent.Select(c => new Call { target = (Object)map(c.target), method = c.method, arg = map(c.arg) }).ToList();
 	}
 	protected void Add(Delegate d) => m_Listeners.Add(d);
-	protected void Remove(Delegate d) => m_Listeners.Remove(d);
 	protected void Fire(params object[] args)
 	{
 		try { FireCalls(args); }
@@ -43,27 +40,11 @@ public abstract class UnityEventBase
 public class UnityEvent : UnityEventBase
 {
 	public void AddListener(UnityAction call) => Add(call);
-	public void RemoveListener(UnityAction call) => Remove(call);
 	public void Invoke() => Fire();
 }
 [Serializable]
 public abstract class UnityEvent<T0> : UnityEventBase
 {
 	public void AddListener(UnityAction<T0> call) => Add(call);
-	public void RemoveListener(UnityAction<T0> call) => Remove(call);
 	public void Invoke(T0 arg0) => Fire(arg0);
-}
-[Serializable]
-public abstract class UnityEvent<T0, T1> : UnityEventBase
-{
-	public void AddListener(UnityAction<T0, T1> call) => Add(call);
-	public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-	public void Invoke(T0 arg0, T1 arg1) => Fire(arg0, arg1);
-}
-[Serializable]
-public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
-{
-	public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-	public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-	public void Invoke(T0 arg0, T1 arg1, T2 arg2) => Fire(arg0, arg1, arg2);
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's GameObject (UnityEngine): component list, activation with messages, Find by name/path/tag.
+// Stand-in for Unity's GameObject (UnityEngine): component list, activation with messages, Find by name/path.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,6 @@ public sealed class GameObject : Object
 		m_Active = value;
 		if (!m_Asset && before != activeInHierarchy) Messages.TreeActivated(this, !before);
 	}
-	public bool CompareTag(string t) => tag == t;
 	public Component AddComponent(Type type)
 	{
 		if (typeof(Transform).IsAssignableFrom(type))
@@ -67,13 +66,6 @@ public sealed class GameObject : Object
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 	public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 	public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-	public Component GetComponentInParent(Type type)
-	{
-		for (var t = transform; t is not null; t = t.parent)
-			if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(type) != null) return t.gameObject.GetComponent(type);
-		return null;
-	}
-	public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 	public static GameObject Find(string name)
 	{
 		bool rooted = name.StartsWith("/");
@@ -86,9 +78,6 @@ public sealed class GameObject : Object
 			if (t is null || t.name != segs[i]) return false;
 		return !rooted || t is null;
 	}
-	public static GameObject[] FindGameObjectsWithTag(string tag) => s_Live.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-	public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-	public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 }
 public class Component : Object
 {
@@ -96,8 +85,7 @@ public class Component : Object
 	internal bool m_Awoken, m_Started;
 	public GameObject gameObject => m_GameObject;
 	public Transform transform => m_GameObject?.transform;
-	public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-	public bool CompareTag(string t) => m_GameObject.tag == t;
+	public string tag => m_GameObject.tag;
 	public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 	public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 	public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
@@ -106,8 +94,6 @@ public class Component : Object
 	public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 	public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentsInChildren(type, includeInactive);
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-	public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
-	public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
 }
 public class Behaviour : Component
 {

@@ -1,11 +1,9 @@
 // Stand-in for Unity's Input and KeyCode (UnityEngine): key and mouse state fed by the host, edges for one frame.
-using System;
 using System.Collections.Generic;
 namespace UnityEngine;
 public static class Input
 {
 	static HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_DownNext = new HashSet<KeyCode>(), s_UpNext = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
-	static readonly Dictionary<string, float> s_Axes = new();
 	public static Vector3 mousePosition { get; private set; }
 	public static void SetKey(KeyCode key, bool down)
 	{
@@ -14,7 +12,6 @@ public static class Input
 	}
 	public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 	public static void SetMousePosition(Vector3 position) => mousePosition = position;
-	public static void SetAxis(string axisName, float value) => s_Axes[axisName] = value;
 	internal static void BeginFrame()
 	{
 		s_Down = s_DownNext; s_Up = s_UpNext;
@@ -22,31 +19,14 @@ public static class Input
 	}
 	internal static void Reset()
 	{
-		s_Held.Clear(); s_DownNext.Clear(); s_UpNext.Clear(); s_Down.Clear(); s_Up.Clear(); s_Axes.Clear();
+		s_Held.Clear(); s_DownNext.Clear(); s_UpNext.Clear(); s_Down.Clear(); s_Up.Clear();
 		mousePosition = Vector3.zero;
-	}
-	static KeyCode Parse(string name)
-	{
-		name = name.Replace(" ", "");
-		if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
-		if (name.StartsWith("[") && name.EndsWith("]") && name.Length == 3 && char.IsDigit(name[1])) return KeyCode.Keypad0 + (name[1] - '0');
-		if (name == "enter") return KeyCode.Return;
-		if (name.EndsWith("ctrl")) name = name.Replace("ctrl", "control");
-		KeyCode k;
-		if (!Enum.TryParse(name, true, out k)) throw new ArgumentException("Input Key named: " + name + " is unknown");
-		return k;
 	}
 	public static bool GetKey(KeyCode key) => s_Held.Contains(key) || s_Down.Contains(key);
 	public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
-	public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-	public static bool GetKey(string name) => GetKey(Parse(name));
-	public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
-	public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
 	public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 	public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-	public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-	public static float GetAxis(string axisName) { float v; return s_Axes.TryGetValue(axisName, out v) ? v : 0f; }
-	public static bool anyKey => s_Held.Count > 0 || s_Down.Count > 0;
+	public static bool GetMouseButtonUp(int button) => s_Up.Contains(KeyCode.Mouse0 + button);
 	public static bool anyKeyDown => s_Down.Count > 0;
 }
 public enum KeyCode

@@ -16,12 +16,6 @@ public class MonoBehaviour : Behaviour
 	public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
 	public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutine.s_All.Where(c => c.m_Owner == this && c.m_Root == routine)) c.m_Done = true; }
 	public void StopAllCoroutines() { foreach (var c in Coroutine.s_All.Where(c => c.m_Owner == this)) c.m_Done = true; }
-	public void Invoke(string methodName, float time) { EngineLoop.s_Invokes.Add(new EngineLoop.Timer { owner = this, method = methodName, at = Time.time + time, repeat = -1f }); }
-	public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.s_Invokes.Add(new EngineLoop.Timer { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate }); }
-	public void CancelInvoke() => EngineLoop.s_Invokes.RemoveAll(t => t.owner == this);
-	public void CancelInvoke(string methodName) => EngineLoop.s_Invokes.RemoveAll(t => t.owner == this && t.method == methodName);
-	public bool IsInvoking() => EngineLoop.s_Invokes.Any(t => t.owner == this);
-	public bool IsInvoking(string methodName) => EngineLoop.s_Invokes.Any(t => t.owner == this && t.method == methodName);
 }
 public class YieldInstruction { }
 public sealed class WaitForSeconds : YieldInstruction
@@ -36,24 +30,6 @@ public abstract class CustomYieldInstruction : IEnumerator
 	public object Current => null;
 	public bool MoveNext() => keepWaiting;
 	public virtual void Reset() { }
-}
-public class WaitForSecondsRealtime : CustomYieldInstruction
-{
-	float m_Until;
-	public WaitForSecondsRealtime(float time) => m_Until = Time.realtimeSinceStartup + time;
-	public override bool keepWaiting => Time.realtimeSinceStartup < m_Until;
-}
-public sealed class WaitUntil : CustomYieldInstruction
-{
-	Func<bool> m_Predicate;
-	public WaitUntil(Func<bool> predicate) => m_Predicate = predicate;
-	public override bool keepWaiting => !m_Predicate();
-}
-public sealed class WaitWhile : CustomYieldInstruction
-{
-	Func<bool> m_Predicate;
-	public WaitWhile(Func<bool> predicate) => m_Predicate = predicate;
-	public override bool keepWaiting => m_Predicate();
 }
 public class AsyncOperation : YieldInstruction
 {

@@ -14,7 +14,6 @@ public class Object
 		get { var c = this as Component; return c != null && c.m_GameObject is not null ? c.m_GameObject.m_Name : m_Name; }
 		set { var c = this as Component; if (c != null && c.m_GameObject is not null) c.m_GameObject.m_Name = value; else m_Name = value; }
 	}
-	public int GetInstanceID() => m_Id;
 	public override string ToString() => name + " (" + GetType().FullName + ")";
 	public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
 	public override int GetHashCode() => m_Id;
@@ -28,22 +27,14 @@ public class Object
 	public static implicit operator bool(Object o) => Alive(o);
 	public static void Destroy(Object obj) => Destroy(obj, 0f);
 	public static void Destroy(Object obj, float t) { if (Alive(obj)) EngineLoop.ScheduleDestroy(obj, Time.time + t); }
-	public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
 	public static void DontDestroyOnLoad(Object target)
 	{
 		var go = target as GameObject ?? (target as Component)?.gameObject;
 		if (go != null) go.transform.root.gameObject.m_DontDestroy = true;
 	}
-	public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
-	public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-	public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-	public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
-	public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
+	public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, null);
+	public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, position, rotation);
 	public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-	public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-	public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-	public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-	public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 	public static Object[] FindObjectsOfType(Type type)
 	{
 		if (type == typeof(GameObject) || type == typeof(Object)) return GameObject.Live().Where(g => g.activeInHierarchy).Cast<Object>().ToArray();

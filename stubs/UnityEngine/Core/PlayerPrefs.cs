@@ -26,9 +26,7 @@ public static class PlayerPrefs
 	public static int GetInt(string key, int defaultValue = 0) { JsonElement v; return Get("int", key, out v) ? v.GetInt32() : defaultValue; }
 	public static float GetFloat(string key, float defaultValue = 0f) { JsonElement v; return Get("float", key, out v) ? v.GetSingle() : defaultValue; }
 	public static string GetString(string key, string defaultValue = "") { JsonElement v; return Get("string", key, out v) ? v.GetString() : defaultValue; }
-	public static bool HasKey(string key) { foreach (var k in s_Kinds) if (Values[k].ContainsKey(key)) return true; return false; }
 	public static void DeleteKey(string key) { foreach (var k in s_Kinds) Values[k].Remove(key); }
-	public static void DeleteAll() { foreach (var k in s_Kinds) Values[k].Clear(); }
 	public static void Save() { if (s_Values != null) File.WriteAllText(FilePath, JsonSerializer.Serialize(s_Values)); }
 	internal static void Clear() => s_Values = null;
 }

@@ -13,7 +13,6 @@ public class Transform : Component, IEnumerable
 	public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 	public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 	public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-	public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 	public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 	public Vector3 position
 	{
@@ -25,7 +24,6 @@ public class Transform : Component, IEnumerable
 		get { return m_Parent is null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
 		set { m_LocalRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 	}
-	public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 	public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale);
 	public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value, Vector3.up); } }
 	public Vector3 right => rotation * Vector3.right;
@@ -42,7 +40,6 @@ public class Transform : Component, IEnumerable
 		Vector3 v = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
 		return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 	}
-	public Vector3 TransformDirection(Vector3 d) => rotation * d;
 	public void SetParent(Transform p) => SetParent(p, true);
 	public void SetParent(Transform p, bool worldPositionStays)
 	{
@@ -69,16 +66,12 @@ public class Transform : Component, IEnumerable
 			if ((t = t.m_Children.FirstOrDefault(c => c.name == seg)) == null) return null;
 		return t;
 	}
-	public void SetSiblingIndex(int index)
+	public void SetAsFirstSibling()
 	{
 		if (m_Parent is null) return;
 		m_Parent.m_Children.Remove(this);
-		m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
+		m_Parent.m_Children.Insert(0, this);
 	}
-	public void SetAsFirstSibling() => SetSiblingIndex(0);
-	public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-	public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.SetParent(null, true); }
-	public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 	public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 	public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 	{
@@ -87,7 +80,6 @@ public class Transform : Component, IEnumerable
 	}
 	public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
 	public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-	public void Translate(Vector3 translation) => position = position + TransformDirection(translation);
 	internal void ReplaceWith(Transform t)
 	{
 		var go = gameObject;
@@ -102,12 +94,7 @@ public class Transform : Component, IEnumerable
 public sealed class RectTransform : Transform
 {
 	public enum Axis { Horizontal, Vertical }
-	public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100f, 100f), pivot = new Vector2(0.5f, 0.5f);
-	public Vector2 anchoredPosition
-	{
-		get { return new Vector2(localPosition.x, localPosition.y); }
-		set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-	}
+	public Vector2 sizeDelta = new Vector2(100f, 100f), pivot = new Vector2(0.5f, 0.5f);
 	public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 	public void SetSizeWithCurrentAnchors(Axis axis, float size)
 	{

@@ -1,5 +1,4 @@
-// Stand-in for Unity's Quaternion (UnityEngine): rotations, Euler angles in Unity's Z-X-Y order.
-using System;
+// Stand-in for Unity's Quaternion (UnityEngine): rotations; Euler in Unity's Z-X-Y order.
 namespace UnityEngine
 {
     public struct Quaternion
@@ -14,17 +13,6 @@ namespace UnityEngine
         }
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float sx = Mathf.Clamp(2f * (w * x - y * z), -1f, 1f);
-                return new Vector3(Norm((float)Math.Asin(sx)), Norm(Mathf.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y))),
-                    Norm(Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z))));
-            }
-            set { this = Euler(value); }
-        }
-        static float Norm(float rad) => Mathf.Repeat(rad * Mathf.Rad2Deg, 360f) % 360f;
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {

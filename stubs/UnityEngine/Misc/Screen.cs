@@ -10,11 +10,9 @@ namespace UnityEngine
     }
     public static class QualitySettings
     {
-        static int level = 5;
         public static readonly string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
         public static int vSyncCount = 1, antiAliasing;
-        public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, names.Length - 1); }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
     }
     public enum CursorMode { Auto, ForceSoftware }
     public static class Cursor

@@ -66,18 +66,7 @@ public class NetworkBehaviour : MonoBehaviour
 		if (!NetworkServer.active) Debug.LogError("RPC Function " + methodName + " called on client.");
 		else NetworkServer.Broadcast(MsgType.Rpc, Net.CallBytes(this, methodName, args), true);
 	}
-	protected void SendTargetRpc(NetworkConnection conn, string methodName, params object[] args)
-	{
-		if (!NetworkServer.active) Debug.LogError("TargetRPC Function " + methodName + " called on client.");
-		else conn.SendBytes(MsgType.Rpc, Net.CallBytes(this, methodName, args));
-	}
 }
 public class SyncVarAttribute : Attribute { public string hook; }
 public class CommandAttribute : Attribute { }
 public class ClientRpcAttribute : Attribute { }
-public class TargetRpcAttribute : Attribute { }
-public class ServerAttribute : Attribute { }
-public class ClientAttribute : Attribute { }
-public class ServerCallbackAttribute : Attribute { }
-public class ClientCallbackAttribute : Attribute { }
-public class NetworkSettingsAttribute : Attribute { public int channel; public float sendInterval = 0.1f; }

@@ -196,5 +196,4 @@ public class PlayerController
 	public short playerControllerId = -1;
 	public NetworkIdentity unetView;
 	public GameObject gameObject;
-	public bool IsValid => playerControllerId != -1;
 }

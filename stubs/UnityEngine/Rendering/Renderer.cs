@@ -22,28 +22,13 @@ namespace UnityEngine
     }
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0], normals = new Vector3[0];
+        public Vector3[] vertices = new Vector3[0];
         public int[] triangles = new int[0];
-        public Vector2[] uv = new Vector2[0];
-        public Bounds bounds;
-        public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; }
+        public Vector2[] uv;
+        public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
         public void MarkDynamic() { }
-        public void RecalculateBounds()
-        {
-            bounds = vertices.Length > 0 ? new Bounds(vertices[0], Vector3.zero) : new Bounds();
-            foreach (var v in vertices) bounds.Encapsulate(v);
-        }
-        public void RecalculateNormals()
-        {
-            normals = new Vector3[vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
-            {
-                int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-                Vector3 n = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]);
-                normals[a] += n; normals[b] += n; normals[c] += n;
-            }
-            for (int i = 0; i < normals.Length; i++) normals[i] = normals[i].normalized;
-        }
+        public void RecalculateBounds() { }
+        public void RecalculateNormals() { }
     }
     public class LineRenderer : Renderer
     {
