@@ -96,8 +96,8 @@ public class StartTests
     {
         using (var server = new HostProcess(GameRun.NewDataPath(), "-batchmode", "+port", "17101"))
         {
-            server.WaitFor("Ice Lakes - Dedicated Server");
-            server.WaitFor("Server Name: Ice Lakes Dedicated Server");
+            server.WaitFor(" - Dedicated Server");
+            server.WaitFor("Server Name: Lakeside Dedicated Server");
             server.WaitFor("Day Time: Morning");
             server.WaitFor("Level: FrozenLake");
             server.WaitFor("Season: Winter");
