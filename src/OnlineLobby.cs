@@ -80,7 +80,7 @@ public class OnlineLobby : GameScreen
         return readyPlayers.TryGetValue(player.netId.Value, out ready) && ready;
     }
 
-    private void Refresh()
+    public void Refresh()
     {
         var players = new StringBuilder();
         foreach (OnlinePlayerManager player in manager.PlayerList)

@@ -1,5 +1,4 @@
 using Steamworks;
-using UnityEngine;
 using UnityEngine.Networking;
 
 /// <summary>
@@ -62,6 +61,16 @@ public class OnlinePlayerManager : NetworkBehaviour
         SetSyncVar("playerName", name);
         SetSyncVar("myID", id);
         SetSyncVar("dedicated", isDedicated);
+        SendRpc("RpcPlayerSet");
+    }
+
+    /// <summary>
+    /// The player's name has reached every client: their lobbies list it.
+    /// </summary>
+    [ClientRpc]
+    private void RpcPlayerSet()
+    {
+        if (OnlineLobby.Instance) OnlineLobby.Instance.Refresh();
     }
 
     void Start()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
-using UnityEngine;
 using UnityEngine.Networking;
 
 /// <summary>
@@ -18,11 +17,6 @@ public class ServerConfig
         public TimeOfDay DayTime;
         /// <summary>Minutes.</summary>
         public int TimeLimit;
-
-        public override string ToString()
-        {
-            return string.Format("{0} {1} {2} {3} {4}", Level, GameMode, Season, DayTime, TimeLimit);
-        }
     }
 
     private static ServerConfig instance;
@@ -43,6 +37,8 @@ public class ServerConfig
     public List<ServerMapConfig> Maps = new List<ServerMapConfig>();
 
     private int nextMap;
+    /// <summary>Set by /setnextmap: played once, outside the rotation.</summary>
+    private ServerMapConfig playOnce;
 
     public void Load()
     {
@@ -66,35 +62,43 @@ public class ServerConfig
             });
         }
         // The competition that ends on the dedicated server hands over to the next map.
-        LevelScene.OnCompetitionEnd -= DedicatedServer.NextMap;
-        LevelScene.OnCompetitionEnd += DedicatedServer.NextMap;
+        LevelScene.OnCompetitionEnd -= NextMap;
+        LevelScene.OnCompetitionEnd += NextMap;
     }
 
     /// <summary>
-    /// Index of the map to play now; the rotation moves on by one.
+    /// Index of the map to play now; the rotation moves on by one, unless a map is to be played once.
     /// </summary>
     public int GetNextMap()
     {
+        if (playOnce != null)
+        {
+            Maps.Add(playOnce);
+            return Maps.Count - 1;
+        }
         int index = nextMap % Maps.Count;
         nextMap = index + 1;
         return index;
     }
 
     /// <summary>
-    /// Puts the map next in the rotation. In the lobby it takes over at once, so /start plays it.
+    /// Loads the next map; a map to be played once leaves Maps again when it is loaded.
+    /// </summary>
+    private static void NextMap()
+    {
+        DedicatedServer.NextMap();
+        Instance.Maps.Remove(Instance.playOnce);
+        Instance.playOnce = null;
+    }
+
+    /// <summary>
+    /// Sets the map to play next, once; the rotation then goes on. In the lobby it takes over at once, so /start plays it.
     /// </summary>
     public void SetNextMap(ServerMapConfig next, NetworkConnection sender)
     {
-        nextMap %= Maps.Count;
-        Maps.Insert(nextMap, next);
-        bool running = LevelScene.HasStarted || Game.CurrentCompetition.hasStarted;
-        NetworkServer.SendToClient(sender.connectionId, MessageIDs.SERVER_BROADCAST_CHAT, new ChatMessage()
-        {
-            message = "Next map: " + next,
-            type = ChatMessageType.Announcement
-        });
-        if (running) return;
+        playOnce = next;
+        if (LevelScene.HasStarted || Game.CurrentCompetition.hasStarted) return;
         ((MyNetworkManager)NetworkManager.singleton).ServerChangeScene(next.Level);
-        DedicatedServer.NextMap();
+        NextMap();
     }
 }

@@ -17,6 +17,8 @@ public static class GameRun
     public static string Reset(string dataPath = null)
     {
         EngineLoop.Reset();
+        // As in a new program: no network manager of an earlier test stays subscribed.
+        LevelScene.OnCompetitionEnd = null;
         dataPath = dataPath ?? NewDataPath();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
         return dataPath;

@@ -37,6 +37,7 @@ public class OnlineTests : IDisposable
         LobbyManager.DEFAULT_PORT = 7777;
         LevelScene.HasStarted = false;
         Configure.Instance.IsOnline = false;
+        Configure.Instance.Dedicated = false;
         GameRun.Reset();
         GameServer.Shutdown();
         GameServer.RunCallbacks();
@@ -157,7 +158,7 @@ public class OnlineTests : IDisposable
         Shows(anna, "PopupOk/Content: Wrong password: could not join the game.");
         var bert = Program("Bert", "+connect", "127.0.0.1:17310", "+password", "secret");
         Shows(bert, "OnlineLobby/Setup: FrozenLake | TotalWeight | Winter | Morning | 15");
-        Pump(() => host.PlayerList.Any(p => p.Name == "Bert"));
+        Pump(() => Shown("OnlineLobby/Players") == "Player\nBert");
         host.SendChatMessage("/players");
         Pump(() => chat.Any(c => c.message.EndsWith(": Bert")));
         Assert.DoesNotContain(host.PlayerList, p => p.Name == "Anna");
@@ -255,6 +256,8 @@ public class OnlineTests : IDisposable
     public void RunningCompetition_JoinerGetsStart_NextMapEndsIt()
     {
         var host = Host(17314);
+        Click("OnlineLobby/Ready");
+        Pump(() => Shown("OnlineLobby/Players") == "Player Ready");
         var level = new GameObject("FrozenLake").AddComponent<LevelScene>();
         LevelScene.HasStarted = Game.CurrentCompetition.hasStarted = true;
         var dan = Program("Dan", "+connect", "127.0.0.1:17314");
@@ -265,6 +268,24 @@ public class OnlineTests : IDisposable
         Assert.True(level.competitionInterrupted);
         Pump(() => !Game.CurrentCompetition.hasStarted, 10);
         Assert.True(Game.CurrentCompetition.interrupted);
+        Pump(() => Shown("OnlineLobby/Players") == "Player\nDan");
+    }
+
+    [Fact]
+    public void SetNextMap_OnDedicatedServer_PlaysTheMapOnce_RotationGoesOn()
+    {
+        var host = Host(17318);
+        Configure.Instance.Dedicated = true;
+        ServerConfig.Instance.Load();
+        typeof(DedicatedServer).GetField("networkManager", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, host);
+        DedicatedServer.NextMap();
+        host.SendChatMessage("/setnextmap PineBay MostFish Spring Night 5");
+        Pump(() => Game.CurrentCompetition.competitionType == CompetitionType.MostFish);
+        Assert.Equal("PineBay", Configure.Instance.ActiveLevel);
+        Assert.Equal(new[] { "FrozenLake", "PineBay", "NorthRiver" }, ServerConfig.Instance.Maps.Select(m => m.Level));
+        DedicatedServer.NextMap();
+        Assert.Equal(CompetitionType.BiggestFish, Game.CurrentCompetition.competitionType);
+        Assert.Equal(Season.Autumn, Game.CurrentCompetition.season);
     }
 
     [Fact]
