@@ -37,14 +37,14 @@ public abstract class AchievementManager : MonoBehaviour
 
     public int MoneyEarned { get { return GetInt("MoneyEarned"); } set { SetInt("MoneyEarned", value); } }
     public int MoneyUsed { get { return GetInt("MoneyUsed"); } set { SetInt("MoneyUsed", value); } }
-    public int CompetitionsCompleted { get { return GetInt("CompetitionsCompleted"); } set { SetInt("CompetitionsCompleted", value); } }
-    public int CompetitionsWon { get { return GetInt("CompetitionsWon"); } set { SetInt("CompetitionsWon", value); } }
-    public int HolesDrilled { get { return GetInt("HolesDrilled"); } set { SetInt("HolesDrilled", value); } }
+    public int CompetitionsCompleted { get { return GetInt("CompetitionsCompleted"); } }
+    public int CompetitionsWon { get { return GetInt("CompetitionsWon"); } }
+    public int HolesDrilled { get { return GetInt("HolesDrilled"); } }
 
     /// <summary>
     /// Meters walked.
     /// </summary>
-    public float DistanceWalked { get { return GetFloat("DistanceWalked"); } set { SetFloat("DistanceWalked", value); } }
+    public float DistanceWalked { get { return GetFloat("DistanceWalked"); } }
 
     /// <summary>
     /// Seconds played.

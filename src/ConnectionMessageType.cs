@@ -3,6 +3,5 @@
 /// </summary>
 public enum ConnectionMessageType : byte
 {
-    MsgServerPassAuthentication,
-    MsgServerFailAuthentication
+    MsgServerPassAuthentication
 }

@@ -3,13 +3,13 @@ using IceEngine;
 using UnityEngine;
 
 /// <summary>
-/// The keyboard keys of the game's actions, kept in PlayerPrefs. Update (run by Game every frame)
-/// catches the next key while one is being rebound, and otherwise makes the menu key go back.
+/// The keyboard key of the game's one action, Menu, kept in PlayerPrefs. Update (run by Game every
+/// frame) catches the next key while it is being rebound, and otherwise makes the menu key go back.
 /// </summary>
 public class KeyBindings
 {
-    public static readonly string[] Actions = { "Menu", "Forward", "Backward", "Left", "Right", "Run", "Drill", "Map", "Chat" };
-    public static readonly KeyCode[] Defaults = { KeyCode.Escape, KeyCode.W, KeyCode.S, KeyCode.A, KeyCode.D, KeyCode.LeftShift, KeyCode.Space, KeyCode.M, KeyCode.Return };
+    public static readonly string[] Actions = { "Menu" };
+    public static readonly KeyCode[] Defaults = { KeyCode.Escape };
 
     private static KeyBindings instance;
     public static KeyBindings Instance
@@ -47,11 +47,6 @@ public class KeyBindings
             }
             PlayerPrefs.Save();
         }
-    }
-
-    public bool GetKey(string action)
-    {
-        return onKeyCaught == null && Input.GetKey(keys[Array.IndexOf(Actions, action)]);
     }
 
     public bool GetKeyDown(string action)

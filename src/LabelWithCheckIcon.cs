@@ -1,21 +1,8 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// A list label with a check mark, e.g. a lobby player who is ready.
+/// The base class of list labels such as LobbyPlayerLabel.
 /// </summary>
 public class LabelWithCheckIcon : MonoBehaviour
 {
-    public Text label;
-    public GameObject checkIcon;
-
-    public string Label
-    {
-        set { label.text = value; }
-    }
-
-    public bool Checked
-    {
-        set { checkIcon.SetActive(value); }
-    }
 }

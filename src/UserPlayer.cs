@@ -49,7 +49,7 @@ public class UserPlayer : Player
 
     public bool MovementEnabled { get; set; }
 
-    public bool IsInHut { get; set; }
+    public bool IsInHut { get; }
 
     public DestinationMarker DestinationMarker
     {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The user's rod: jigging draws fish, and every rod state change is announced to the controls.
+/// The user's rod: jigging draws fish; every rod state change but Reeling is announced to the controls.
 /// </summary>
 public class UserPlayerFishingLogic : PlayerFishingLogic
 {

@@ -430,7 +430,7 @@ public class LevelObjectsTests
     }
 
     [Fact]
-    public void MenuHelpers_GameInfo_Version_TabIndicator_ButtonSounds_LobbyLabel_PlatformImage()
+    public void MenuHelpers_GameInfo_Version_TabIndicator_ButtonSounds_PlatformImage()
     {
         GameRun.Reset();
         Func<Competition, GameObject, string> info = (c, g) =>
@@ -471,11 +471,6 @@ public class LevelObjectsTests
         Application.logMessageReceived -= log;
         Assert.Equal(new[] { "general_menu_1", "menu_rollover" }, played);
 
-        var row = Off("LobbyPlayer");
-        var player = Wake(row, Set(row.AddComponent<LobbyPlayerLabel>(), "label", Add<Text>("Name", row), "checkIcon", Obj("Ready", row)));
-        player.Label = "Anna";
-        player.Checked = false;
-        Assert.Equal(("Anna", false), (player.label.text, player.checkIcon.activeSelf));
         Func<GameObject, string> icon = g => Wake(g, Set(g.AddComponent<ImageChanger>(), "pcSprite", new Sprite { name = "pc" }, "vrSprite", new Sprite { name = "vr" })).GetComponent<Image>().sprite.name;
         Assert.Equal("pc", icon(Off("Icon")));
         InVR("lighthouse", () => Assert.Equal("vr", icon(Off("Icon"))));

@@ -79,7 +79,7 @@ public class StartTests
             host.WaitFor("MainMenuScene/Canvas/Exit: Exit");
             host.Type("click MainMenuScene/Canvas/Help");
             host.Type("show");
-            host.WaitFor("PopupHelp/Content: Walk on the ice");
+            host.WaitFor("PopupHelp/Content: Click the buttons");
             host.Type("click PopupHelp/OK");
             host.Type("click MainMenuScene/Canvas/Online");
             host.WaitFor("OnlineMenu: screen is not part of this build");
