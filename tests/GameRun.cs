@@ -1,9 +1,11 @@
 // Test helpers: the game run in this process through the host's scenes, or the host run as a program.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -57,6 +59,25 @@ public static class GameRun
         }
         Assert.True(condition(), "condition not reached in " + seconds + " s of frames");
     }
+
+    /// <summary>Sets serialized fields from name, value pairs, as a scene file does.</summary>
+    public static T Set<T>(T o, params object[] f)
+    {
+        for (int i = 0; i < f.Length; i += 2)
+            for (var t = o.GetType(); ; t = t.BaseType)
+                if (t.GetField((string)f[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo x) { x.SetValue(o, f[i + 1]); break; }
+        return o;
+    }
+
+    public static void Near(Vector3 expected, Vector3 actual, float within = 0.01f) => Assert.True(Vector3.Distance(expected, actual) < within, "expected " + expected + ", got " + actual);
+}
+
+/// <summary>The clips that audio sources play while it is listening.</summary>
+public sealed class Played : List<string>, IDisposable
+{
+    public Played() { Application.logMessageReceived += Heard; }
+    void Heard(string message, string trace, LogType type) { if (message.StartsWith("[audio] ")) Add(message.Substring(8)); }
+    public void Dispose() { Application.logMessageReceived -= Heard; }
 }
 
 /// <summary>The host as a program: typed lines on standard input, printed lines read back.</summary>

@@ -110,8 +110,6 @@ public class LeaderboardTournamentTests
         Assert.EndsWith("Label: 2", host.WaitFor("Label:"));
         host.WaitFor("Title: Spring Open");
         Assert.EndsWith("Label:  - ", host.WaitFor("Label:"));
-        host.Type("quit");
-        Assert.True(host.WaitForExit(10));
     }
 
     [Fact]

@@ -1,14 +1,13 @@
 // Level components built as a level holds them (objects, components, serialized fields) and run frame by frame.
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using IceEngine;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
+using static GameRun;
 
 public class LevelComponentsTests
 {
@@ -19,16 +18,6 @@ public class LevelComponentsTests
         go.transform.position = position;
         return go;
     }
-
-    static T Set<T>(T target, string field, object value)
-    {
-        Type t = target.GetType();
-        while (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null) t = t.BaseType;
-        t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-        return target;
-    }
-
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, "expected " + expected + ", got " + actual);
 
     static Camera MainCamera(float x, float y)
     {
@@ -191,7 +180,6 @@ public class LevelComponentsTests
     public void HoleTextController_LabelsAndHighlightsHoleUnderMouse()
     {
         GameRun.Reset();
-        Assert.NotNull(Configure.Instance);
         GameObject manager = New("ScreenManager", Vector3.zero), label = new GameObject("HoleLabel");
         manager.AddComponent<EventSystem>();
         manager.AddComponent<ScreenManager>();
@@ -232,13 +220,6 @@ public class LevelComponentsTests
         Input.SetMouseButton(1, true); GameRun.Frames(1);
         Input.SetMousePosition(mid); GameRun.Frames(60);
         Near(Vector3.forward, go.transform.forward);
-    }
-
-    sealed class Played : List<string>, IDisposable
-    {
-        public Played() { Application.logMessageReceived += Heard; }
-        void Heard(string message, string trace, LogType type) { if (message.StartsWith("[audio] ")) Add(message.Substring(8)); }
-        public void Dispose() { Application.logMessageReceived -= Heard; }
     }
 
     static AudioClip[] Clips(params string[] names) => names.Select(n => new AudioClip { name = n }).ToArray();

@@ -11,19 +11,11 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.VR;
 using Xunit;
+using static GameRun;
 using Rod = PlayerFishingLogic.RodState;
 
 public class LevelObjectsTests
 {
-    /// <summary>Sets serialized fields from name, value pairs, as a scene file does.</summary>
-    static T Set<T>(T o, params object[] f)
-    {
-        for (int i = 0; i < f.Length; i += 2)
-            for (var t = o.GetType(); ; t = t.BaseType)
-                if (t.GetField((string)f[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo x) { x.SetValue(o, f[i + 1]); break; }
-        return o;
-    }
-
     static GameObject Obj(string name, GameObject parent = null, bool active = true, Vector3 at = default)
     {
         var g = new GameObject(name);
@@ -46,8 +38,6 @@ public class LevelObjectsTests
 
     /// <summary>A message the engine sends from physics.</summary>
     static void Send(Component c, string message, object arg) => c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new[] { arg });
-
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
 
     static void Ground(float size, float height = 0f) =>
         (Obj("Terrain").AddComponent<Terrain>().terrainData = new TerrainData { size = new Vector3(size, 50f, size) }).SetHeights(0, 0, new[,] { { height / 50f } });
@@ -110,11 +100,11 @@ public class LevelObjectsTests
         var mesh = prints.GetComponent<MeshFilter>().mesh;
         Vector3 s = new Vector3(256, 0, 512).normalized, up = Vector3.up * 5.05f;
         for (int i = 0; i <= 50; i++) prints.Draw(new Vector3(i, 0, 10), i == 1 ? Vector3.right : Vector3.forward);
-        Near(new Vector3(50 - s.x, 0, 10 - s.z) + up, mesh.vertices[0]);
-        Near(new Vector3(1 - s.z, 0, 10 + s.x) + up, mesh.vertices[4]);
+        Near(new Vector3(50 - s.x, 0, 10 - s.z) + up, mesh.vertices[0], 1e-3f);
+        Near(new Vector3(1 - s.z, 0, 10 + s.x) + up, mesh.vertices[4], 1e-3f);
         Obj("Water", null, true, Vector3.up * 8f).AddComponent<WaterDepth>();
         prints.Draw(new Vector3(40, 0, 40), Vector3.forward);
-        Near(new Vector3(1 - s.z, 0, 10 + s.x) + up, mesh.vertices[4]);
+        Near(new Vector3(1 - s.z, 0, 10 + s.x) + up, mesh.vertices[4], 1e-3f);
     }
 
     [Fact]
@@ -142,7 +132,7 @@ public class LevelObjectsTests
             manager.SetWeather(90, 4, 2);
             Frames(90);
             Assert.Equal((1f, 1f, 4f, 6f, 40f), (alpha(0), alpha(1), particles.startLifetime, particles.startSpeed, particles.emission.rate.constantMin));
-            Near(new Vector3(-1, 0, 0), ice.forward);
+            Near(new Vector3(-1, 0, 0), ice.forward, 1e-3f);
             manager.SetWeather(0, 1, 1);
             Frames(30);
             Assert.True(alpha(0) == 1f && alpha(1) > 0.2f && alpha(1) < 0.8f, "layer 1 fades out");
@@ -186,8 +176,8 @@ public class LevelObjectsTests
         Assert.Equal((50, (false, false, true)), (balls.Length, state(balls[49])));
         manager.ThrowSnowball(Vector3.one, Vector3.forward);
         Assert.Equal((true, true, false), state(balls[0]));
-        Near(new Vector3(1, 1.35f, 1.35f), balls[0].transform.position);
-        Near(new Vector3(0, 10, 10), balls[0].GetComponent<Rigidbody>().velocity);
+        Near(new Vector3(1, 1.35f, 1.35f), balls[0].transform.position, 1e-3f);
+        Near(new Vector3(0, 10, 10), balls[0].GetComponent<Rigidbody>().velocity, 1e-3f);
         Send(balls[0], "OnCollisionEnter", new Collision());
         Assert.Equal(((false, false, true), true), (state(balls[0]), balls[0].GetComponent<ParticleSystem>().isPlaying));
         for (int i = 0; i < 51; i++) manager.ThrowSnowball(Vector3.zero, Vector3.right);
@@ -285,6 +275,7 @@ public class LevelObjectsTests
         // The local angler's catch goes into the statistics database as well.
         Configure.Instance.IsOnline = false;
         var angler = Add<UserPlayer>("Angler", Off("Root"), "destinationMarker", Add<DestinationMarker>("Marker"));
+        angler.gameObject.AddComponent<NavMeshAgent>();
         Wake(angler.transform.parent.gameObject, angler);
         int caught = CaughtFishManager.Instance.FishesTotalAmount;
         Set(logic, "biteChance", 1000f, "owner", angler);
@@ -456,9 +447,7 @@ public class LevelObjectsTests
         Frames(4, 0.05f);
         Assert.Equal(new Vector3(-50, 100, 5), indicator.position);
 
-        var played = new List<string>();
-        Application.LogCallback log = (message, trace, type) => { if (message.StartsWith("[audio] ")) played.Add(message.Substring(8)); };
-        Application.logMessageReceived += log;
+        var played = new Played();
         UnityEngine.Object.Instantiate(Resources.Load("SoundEffects"));
         var button = Obj("Buy").AddComponent<Button>();
         Set(button.gameObject.AddComponent<ButtonSounds>(), "playOnHover", true);
@@ -468,7 +457,7 @@ public class LevelObjectsTests
         button.GetComponent<EventTrigger>().OnPointerEnter(null);
         button.interactable = false;
         button.GetComponent<EventTrigger>().OnPointerEnter(null);
-        Application.logMessageReceived -= log;
+        played.Dispose();
         Assert.Equal(new[] { "general_menu_1", "menu_rollover" }, played);
 
         Func<GameObject, string> icon = g => Wake(g, Set(g.AddComponent<ImageChanger>(), "pcSprite", new Sprite { name = "pc" }, "vrSprite", new Sprite { name = "vr" })).GetComponent<Image>().sprite.name;

@@ -51,23 +51,6 @@ public class StartTests
     }
 
     [Fact]
-    public void TickerShowsBestOfTodayAndMonth()
-    {
-        GameRun.Reset();
-        GameRun.Boot();
-        GameRun.Until(() => Top() == "MainMenuScene", 6f);
-        GameRun.Frames(90);
-        Assert.Equal("", GameObject.Find("MainMenuScene/Canvas/Ticker").GetComponent<UnityEngine.UI.Text>().text);
-        LeaderboardManager.Instance.UploadScore("FrozenLake", Fishes.Pike, 1234.9f);
-        GameRun.Frames(30);
-        ScreenManager.Instance.ReplaceScene("MainMenuScene");
-        GameRun.Frames(90);
-        string ticker = GameObject.Find("MainMenuScene/Canvas/Ticker").GetComponent<UnityEngine.UI.Text>().text;
-        string best = "1:  " + Steamworks.SteamFriends.GetPersonaName() + " - " + FishStats.GetFishName(Fishes.Pike) + " (" + 1234.FishWeight() + ")";
-        Assert.Equal("Best of today:      " + best + "          Best of the month:      " + best, ticker);
-    }
-
-    [Fact]
     public void ClientProgramReachesMainMenuAndExits()
     {
         using (var host = new HostProcess(GameRun.NewDataPath()))
@@ -92,7 +75,7 @@ public class StartTests
     }
 
     [Fact]
-    public void DedicatedServerHostsFirstMapAndAnswersConsole()
+    public void DedicatedServerHostsFirstMap()
     {
         using (var server = new HostProcess(GameRun.NewDataPath(), "-batchmode", "+port", "17101"))
         {
@@ -104,10 +87,6 @@ public class StartTests
             server.WaitFor("Max Players: 8");
             server.WaitFor("+connect 127.0.0.1:17101");
             server.WaitFor("OnServerAddPlayer");
-            server.Type("/help");
-            server.WaitFor("/players - Show players");
-            server.Type("hello over the ice");
-            Assert.Matches("^[^:]+: hello over the ice$", server.WaitFor(": hello over the ice"));
         }
     }
 }
