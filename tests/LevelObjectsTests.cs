@@ -383,7 +383,7 @@ public class LevelObjectsTests
         var plain = deer(Off("Deer"));
         Frames(1);
         plain.OnMouseEnter();
-        Assert.Equal((8, false), look(plain));
+        Assert.Equal((LayerMask.NameToLayer("Outline"), false), look(plain));
         plain.OnMouseExit();
         Assert.Equal((0, false), look(plain));
         InVR("lighthouse", () =>
@@ -391,7 +391,7 @@ public class LevelObjectsTests
             var vr = deer(Off("Deer"));
             Frames(1);
             vr.OnMouseEnter();
-            Assert.Equal((8, true, null), (vr.gameObject.layer, look(vr).Item2, vr.GetComponentInChildren<Collider>(true)));
+            Assert.Equal((LayerMask.NameToLayer("Outline"), true, null), (vr.gameObject.layer, look(vr).Item2, vr.GetComponentInChildren<Collider>(true)));
             vr.OnMouseExit();
             Assert.Equal((0, false), look(vr));
         });

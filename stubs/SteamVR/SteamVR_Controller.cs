@@ -24,13 +24,13 @@ public class SteamVR_TrackedController : MonoBehaviour
 }
 public class SteamVR_Controller
 {
-    public enum DeviceRelation { First, Leftmost, Rightmost, FarthestLeft, FarthestRight }
+    public enum DeviceRelation { FarthestRight }
     public class Device
     {
         public readonly List<ushort> hapticPulses = new List<ushort>();
         public Device(uint i) { index = i; }
         public uint index { get; private set; }
-        public void TriggerHapticPulse(ushort durationMicroSec = 500, EVRButtonId buttonId = EVRButtonId.k_EButton_SteamVR_Touchpad) { hapticPulses.Add(durationMicroSec); }
+        public void TriggerHapticPulse(ushort durationMicroSec, EVRButtonId buttonId) { hapticPulses.Add(durationMicroSec); }
     }
     static readonly Dictionary<int, Device> devices = new Dictionary<int, Device>();
     public static Device Input(int deviceIndex)
@@ -39,16 +39,13 @@ public class SteamVR_Controller
         if (!devices.TryGetValue(deviceIndex, out d)) devices[deviceIndex] = d = new Device((uint)deviceIndex);
         return d;
     }
-    public static int GetDeviceIndex(DeviceRelation relation, ETrackedDeviceClass deviceClass = ETrackedDeviceClass.Controller, int relativeTo = 0)
+    // The farthest right of the tracked controllers, the only relation the game asks for.
+    public static int GetDeviceIndex(DeviceRelation relation, ETrackedDeviceClass deviceClass, int relativeTo)
     {
-        if (!VRDevice.isPresent || deviceClass != ETrackedDeviceClass.Controller) return deviceClass == ETrackedDeviceClass.HMD && VRDevice.isPresent ? 0 : -1;
+        if (!VRDevice.isPresent) return -1;
         SteamVR_TrackedController best = null;
         foreach (var c in Object.FindObjectsOfType<SteamVR_TrackedController>())
-        {
-            bool left = relation == DeviceRelation.Leftmost || relation == DeviceRelation.FarthestLeft;
-            if (best == null || (relation == DeviceRelation.First ? c.controllerIndex < best.controllerIndex : left == (c.transform.position.x < best.transform.position.x)))
-                best = c;
-        }
+            if (best == null || c.transform.position.x >= best.transform.position.x) best = c;
         return best == null ? -1 : (int)best.controllerIndex;
     }
 }

@@ -65,19 +65,6 @@ namespace Steamworks
             width = height = known ? (uint)Local.Images[iImage - 1].size : 0;
             return known;
         }
-        public static bool GetImageRGBA(int iImage, byte[] dest, int destSize)
-        {
-            if (!GetImageSize(iImage, out uint w, out uint h) || destSize < w * h * 4 || dest.Length < destSize) return false;
-            byte[] id = BitConverter.GetBytes(Local.Images[iImage - 1].id);
-            for (int p = 0; p < w * h; p++)
-            {
-                int cell = (int)(p % w * 4 / w + p / w * 4 / h * 4);
-                dest[p * 4] = id[cell % 8];
-                dest[p * 4 + 1] = id[(cell + 3) % 8];
-                dest[p * 4 + 2] = id[(cell + 5) % 8];
-                dest[p * 4 + 3] = 255;
-            }
-            return true;
-        }
+        public static bool GetImageRGBA(int iImage, byte[] dest, int destSize) => GetImageSize(iImage, out _, out _);
     }
 }

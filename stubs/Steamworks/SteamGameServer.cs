@@ -9,7 +9,6 @@ namespace Steamworks
         internal static Server Current;
         internal CSteamID Id;
         internal uint Ip;
-        internal EServerMode Mode;
         internal int Version, MaxPlayers;
         internal string Description = "", Tags = "", Name = "", Map = "";
         internal bool LoggedOn, Heartbeats;
@@ -30,7 +29,7 @@ namespace Steamworks
             size = Size;
             var h = new HAuthTicket(++last);
             tickets[token] = h.m_HAuthTicket;
-            Dispatch.Post(false, new GetAuthSessionTicketResponse_t { m_hAuthTicket = h, m_eResult = EResult.k_EResultOK });
+            Dispatch.Post(false, new GetAuthSessionTicketResponse_t { m_hAuthTicket = h });
             return h;
         }
         internal static void Cancel(HAuthTicket h)
@@ -69,7 +68,7 @@ namespace Steamworks
             bool toServer = Server.Current != null && Server.Current.Id == to;
             if (!toServer && to != Local.User)
             {
-                Dispatch.Post(server, new P2PSessionConnectFail_t { m_steamIDRemote = to, m_eP2PSessionError = (byte)EP2PSessionError.k_EP2PSessionErrorNotRunningApp });
+                Dispatch.Post(server, new P2PSessionConnectFail_t { m_steamIDRemote = to });
                 return true;
             }
             accepted.Add((from, to.m_SteamID));
@@ -104,7 +103,7 @@ namespace Steamworks
         {
             int.TryParse(pchVersionString.Replace(".", ""), out int version);
             var id = new CSteamID((1UL << 56) | (4UL << 52) | (ulong)Random.Shared.NextInt64(1, uint.MaxValue));
-            Server.Current = new Server { Id = id, Ip = unIP, Mode = eServerMode, Version = version };
+            Server.Current = new Server { Id = id, Ip = unIP, Version = version };
             return true;
         }
         public static void Shutdown() => Server.Current = null;
@@ -128,12 +127,12 @@ namespace Steamworks
         {
             S.LoggedOn = true;
             Dispatch.Post(true, new SteamServersConnected_t());
-            Dispatch.Post(true, new GSPolicyResponse_t { m_bSecure = (byte)(S.Mode == EServerMode.eServerModeAuthenticationAndSecure ? 1 : 0) });
+            Dispatch.Post(true, new GSPolicyResponse_t());
         }
         public static void LogOff()
         {
             S.LoggedOn = false;
-            Dispatch.Post(true, new SteamServersDisconnected_t { m_eResult = EResult.k_EResultOK });
+            Dispatch.Post(true, new SteamServersDisconnected_t());
         }
         public static CSteamID GetSteamID() => S == null ? default(CSteamID) : S.Id;
         public static uint GetPublicIP() => S == null || !S.LoggedOn ? 0 : S.Ip != 0 ? S.Ip : 0x7F000001;
@@ -150,7 +149,6 @@ namespace Steamworks
         public static bool SendP2PPacket(CSteamID remote, byte[] data, uint size, EP2PSend sendType, int nChannel = 0) => P2P.Send(false, remote, data, size, nChannel);
         public static bool IsP2PPacketAvailable(out uint size, int nChannel = 0) => P2P.Available(false, out size, nChannel);
         public static bool ReadP2PPacket(byte[] dest, uint cubDest, out uint size, out CSteamID remote, int nChannel = 0) => P2P.Read(false, dest, cubDest, out size, out remote, nChannel);
-        public static bool AcceptP2PSessionWithUser(CSteamID remote) => P2P.Accept(false, remote);
     }
     public static class SteamGameServerNetworking
     {

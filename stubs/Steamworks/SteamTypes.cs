@@ -57,30 +57,26 @@ namespace Steamworks
         public string m_szKey;
         public string m_szValue;
     }
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-    public enum EServerMode { eServerModeInvalid, eServerModeNoAuthentication, eServerModeAuthentication, eServerModeAuthenticationAndSecure }
+    public enum EServerMode { eServerModeAuthenticationAndSecure }
     public enum EBeginAuthSessionResult { k_EBeginAuthSessionResultOK, k_EBeginAuthSessionResultInvalidTicket, k_EBeginAuthSessionResultDuplicateRequest }
-    public enum EAuthSessionResponse { k_EAuthSessionResponseOK = 0, k_EAuthSessionResponseAuthTicketCanceled = 6 }
-    public enum EP2PSend { k_EP2PSendUnreliable, k_EP2PSendUnreliableNoDelay, k_EP2PSendReliable, k_EP2PSendReliableWithBuffering }
-    public enum EP2PSessionError { k_EP2PSessionErrorNone, k_EP2PSessionErrorNotRunningApp }
-    public enum EMatchMakingServerResponse { eServerResponded, eServerFailedToRespond, eNoServersListedOnMasterServer }
+    public enum EAuthSessionResponse { k_EAuthSessionResponseOK, k_EAuthSessionResponseAuthTicketCanceled }
+    public enum EP2PSend { k_EP2PSendReliable }
+    public enum EMatchMakingServerResponse { eServerResponded, eNoServersListedOnMasterServer }
     public enum ELeaderboardDataRequest { k_ELeaderboardDataRequestGlobal, k_ELeaderboardDataRequestGlobalAroundUser, k_ELeaderboardDataRequestFriends }
-    public enum ELeaderboardSortMethod { k_ELeaderboardSortMethodNone, k_ELeaderboardSortMethodAscending, k_ELeaderboardSortMethodDescending }
-    public enum ELeaderboardDisplayType { k_ELeaderboardDisplayTypeNone, k_ELeaderboardDisplayTypeNumeric, k_ELeaderboardDisplayTypeTimeSeconds, k_ELeaderboardDisplayTypeTimeMilliSeconds }
-    public enum ELeaderboardUploadScoreMethod { k_ELeaderboardUploadScoreMethodNone, k_ELeaderboardUploadScoreMethodKeepBest, k_ELeaderboardUploadScoreMethodForceUpdate }
+    public enum ELeaderboardSortMethod { k_ELeaderboardSortMethodDescending }
+    public enum ELeaderboardDisplayType { k_ELeaderboardDisplayTypeNumeric }
+    public enum ELeaderboardUploadScoreMethod { k_ELeaderboardUploadScoreMethodKeepBest }
     public struct SteamServersConnected_t { }
-    public struct SteamServerConnectFailure_t { public EResult m_eResult; public bool m_bStillRetrying; }
-    public struct SteamServersDisconnected_t { public EResult m_eResult; }
-    public struct GSPolicyResponse_t { public byte m_bSecure; }
+    public struct SteamServerConnectFailure_t { }
+    public struct SteamServersDisconnected_t { }
+    public struct GSPolicyResponse_t { }
     public struct ValidateAuthTicketResponse_t { public CSteamID m_SteamID; public EAuthSessionResponse m_eAuthSessionResponse; public CSteamID m_OwnerSteamID; }
-    public struct GetAuthSessionTicketResponse_t { public HAuthTicket m_hAuthTicket; public EResult m_eResult; }
+    public struct GetAuthSessionTicketResponse_t { public HAuthTicket m_hAuthTicket; }
     public struct P2PSessionRequest_t { public CSteamID m_steamIDRemote; }
-    public struct P2PSessionConnectFail_t { public CSteamID m_steamIDRemote; public byte m_eP2PSessionError; }
+    public struct P2PSessionConnectFail_t { public CSteamID m_steamIDRemote; }
     public struct GameRichPresenceJoinRequested_t { public CSteamID m_steamIDFriend; public string m_rgchConnect; }
     public struct LeaderboardFindResult_t { public SteamLeaderboard_t m_hSteamLeaderboard; public byte m_bLeaderboardFound; }
-    public struct LeaderboardScoresDownloaded_t { public SteamLeaderboard_t m_hSteamLeaderboard; public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries; public int m_cEntryCount; }
-    public struct LeaderboardScoreUploaded_t { public byte m_bSuccess; public SteamLeaderboard_t m_hSteamLeaderboard; public int m_nScore; public byte m_bScoreChanged; public int m_nGlobalRankNew; public int m_nGlobalRankPrevious; }
-    public struct LeaderboardEntry_t { public CSteamID m_steamIDUser; public int m_nGlobalRank; public int m_nScore; public int m_cDetails; }
-    public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
-    public struct UserStatsStored_t { public ulong m_nGameID; public EResult m_eResult; }
+    public struct LeaderboardScoresDownloaded_t { public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries; public int m_cEntryCount; }
+    public struct LeaderboardScoreUploaded_t { public byte m_bSuccess; }
+    public struct LeaderboardEntry_t { public CSteamID m_steamIDUser; public int m_nGlobalRank; public int m_nScore; }
 }

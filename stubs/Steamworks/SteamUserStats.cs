@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamUserStats (Steamworks): leaderboards and stats kept in a JSON file in the persistent data folder.
+// Stand-in for Steamworks.NET's SteamUserStats (Steamworks): leaderboards (highest score first, the best score kept) and stats kept in a JSON file in the persistent data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,7 @@ namespace Steamworks
     {
         public Dictionary<string, Board> Boards = new Dictionary<string, Board>();
         public Dictionary<string, double> Stats = new Dictionary<string, double>();
-        internal sealed class Board { public ELeaderboardSortMethod Sort; public ELeaderboardDisplayType Display; public List<Entry> Entries = new List<Entry>(); }
+        internal sealed class Board { public List<Entry> Entries = new List<Entry>(); }
         internal sealed class Entry { public ulong Id; public string Name; public int Score; public int[] Details; public long Date; }
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
         static string FilePath => Path.Combine(UnityEngine.Application.persistentDataPath, "steam_userstats.json");
@@ -27,11 +27,7 @@ namespace Steamworks
             change(s);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(s, options));
         }
-        internal static List<Entry> Ranked(Board b)
-        {
-            var order = b.Sort == ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending ? b.Entries.OrderBy(e => e.Score) : b.Entries.OrderByDescending(e => e.Score);
-            return order.ThenBy(e => e.Date).ToList();
-        }
+        internal static List<Entry> Ranked(Board b) => b.Entries.OrderByDescending(e => e.Score).ThenBy(e => e.Date).ToList();
     }
     public static class SteamUserStats
     {
@@ -47,32 +43,27 @@ namespace Steamworks
         }
         public static SteamAPICall_t FindOrCreateLeaderboard(string name, ELeaderboardSortMethod sort, ELeaderboardDisplayType display)
         {
-            StatsStore.Update(s => { if (!s.Boards.ContainsKey(name)) s.Boards[name] = new StatsStore.Board { Sort = sort, Display = display }; });
+            StatsStore.Update(s => { if (!s.Boards.ContainsKey(name)) s.Boards[name] = new StatsStore.Board(); });
             if (!boards.Contains(name)) boards.Add(name);
             return Dispatch.Call(false, new LeaderboardFindResult_t { m_hSteamLeaderboard = new SteamLeaderboard_t((ulong)boards.IndexOf(name) + 1), m_bLeaderboardFound = 1 });
         }
         public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t board, ELeaderboardUploadScoreMethod method, int score, int[] details, int count)
         {
-            var result = new LeaderboardScoreUploaded_t { m_bSuccess = 1, m_hSteamLeaderboard = board, m_nScore = score };
             ulong me = Local.User.m_SteamID;
             StatsStore.Update(s =>
             {
                 StatsStore.Board b = Board(s, board);
                 StatsStore.Entry e = b.Entries.Find(x => x.Id == me);
-                result.m_nGlobalRankPrevious = StatsStore.Ranked(b).IndexOf(e) + 1;
-                bool ascending = b.Sort == ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending;
-                if (e == null || method != ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest || (ascending ? score < e.Score : score > e.Score))
+                if (e == null || score > e.Score)
                 {
                     if (e == null) b.Entries.Add(e = new StatsStore.Entry { Id = me });
                     e.Name = SteamFriends.GetPersonaName();
                     e.Score = score;
                     e.Details = (details ?? new int[0]).Take(count).ToArray();
                     e.Date = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                    result.m_bScoreChanged = 1;
                 }
-                result.m_nGlobalRankNew = StatsStore.Ranked(b).IndexOf(e) + 1;
             });
-            return Dispatch.Call(false, result);
+            return Dispatch.Call(false, new LeaderboardScoreUploaded_t { m_bSuccess = 1 });
         }
         public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t board, ELeaderboardDataRequest request, int start, int end)
         {
@@ -84,7 +75,7 @@ namespace Steamworks
             var list = new List<(StatsStore.Entry, int)>();
             for (int i = Math.Max(from, 0); i <= Math.Min(to, ranked.Count - 1); i++) list.Add((ranked[i], i + 1));
             downloads.Add(list);
-            return Dispatch.Call(false, new LeaderboardScoresDownloaded_t { m_hSteamLeaderboard = board, m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t((ulong)downloads.Count), m_cEntryCount = list.Count });
+            return Dispatch.Call(false, new LeaderboardScoresDownloaded_t { m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t((ulong)downloads.Count), m_cEntryCount = list.Count });
         }
         public static bool GetDownloadedLeaderboardEntry(SteamLeaderboardEntries_t entries, int index, out LeaderboardEntry_t entry, int[] details, int max)
         {
@@ -92,7 +83,7 @@ namespace Steamworks
             int h = (int)entries.m_SteamLeaderboardEntries - 1;
             if (h < 0 || h >= downloads.Count || index < 0 || index >= downloads[h].Count) return false;
             var (e, rank) = downloads[h][index];
-            entry = new LeaderboardEntry_t { m_steamIDUser = new CSteamID(e.Id), m_nGlobalRank = rank, m_nScore = e.Score, m_cDetails = e.Details.Length };
+            entry = new LeaderboardEntry_t { m_steamIDUser = new CSteamID(e.Id), m_nGlobalRank = rank, m_nScore = e.Score };
             if (details != null) Array.Copy(e.Details, details, Math.Min(Math.Min(max, details.Length), e.Details.Length));
             return true;
         }
@@ -100,7 +91,6 @@ namespace Steamworks
         public static bool RequestCurrentStats()
         {
             mine = StatsStore.Load();
-            Dispatch.Post(false, new UserStatsReceived_t { m_nGameID = SteamUtils.GetAppID().m_AppId, m_eResult = EResult.k_EResultOK, m_steamIDUser = Local.User });
             return true;
         }
         public static bool GetStat(string name, out int data)
@@ -121,7 +111,6 @@ namespace Steamworks
         {
             StatsStore local = Mine;
             StatsStore.Update(s => s.Stats = local.Stats);
-            Dispatch.Post(false, new UserStatsStored_t { m_nGameID = SteamUtils.GetAppID().m_AppId, m_eResult = EResult.k_EResultOK });
             return true;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for VRTK's controller scripts (VRTK): events raised by callers, haptic pulses recorded, UI raycaster as a marker component.
+// Stand-in for VRTK's controller scripts (VRTK): controller events that nothing here raises, haptic pulses recorded, UI raycaster as a marker component.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,8 +13,6 @@ namespace VRTK
     {
         public event ControllerInteractionEventHandler TouchpadAxisChanged;
         public event ControllerInteractionEventHandler ButtonAPressed;
-        public virtual void OnTouchpadAxisChanged(ControllerInteractionEventArgs e) { if (TouchpadAxisChanged != null) TouchpadAxisChanged(this, e); }
-        public virtual void OnButtonAPressed(ControllerInteractionEventArgs e) { if (ButtonAPressed != null) ButtonAPressed(this, e); }
     }
     public class VRTK_ControllerActions : MonoBehaviour
     {

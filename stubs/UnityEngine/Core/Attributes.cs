@@ -11,9 +11,8 @@ public sealed class TextAreaAttribute : PropertyAttribute { }
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public sealed class RequireComponent : Attribute
 {
-	public Type m_Type0, m_Type1;
+	public Type m_Type0;
 	public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-	public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 }
 [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } }

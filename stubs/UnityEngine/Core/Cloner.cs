@@ -91,7 +91,6 @@ internal static class Cloner
 	}
 	internal static Object Instantiate(Object original, Vector3? pos, Quaternion? rot)
 	{
-		if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
 		var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 		var srcGo = original as GameObject ?? (original as Component)?.gameObject;
 		if (srcGo == null)

@@ -47,7 +47,6 @@ public static class EngineLoop
 	internal static void DestroyNow(Object obj)
 	{
 		if (!obj) return;
-		if (obj is Transform) { Debug.LogError("Destroying the transform component is not permitted."); return; }
 		if (obj is GameObject go)
 		{
 			var tree = go.Tree(true).ToArray();

@@ -11,7 +11,6 @@ public sealed class GameObject : Object
 	internal bool m_Active = true, m_Asset, m_DontDestroy;
 	public string tag = "Untagged";
 	public int layer;
-	public GameObject() : this("New Game Object") { }
 	public GameObject(string name)
 	{
 		m_Name = name;
@@ -42,8 +41,7 @@ public sealed class GameObject : Object
 			return transform;
 		}
 		foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-			foreach (var t in new[] { r.m_Type0, r.m_Type1 })
-				if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+			if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 		var c = (Component)Activator.CreateInstance(type, true);
 		c.m_GameObject = this;
 		m_Components.Add(c);
@@ -53,7 +51,6 @@ public sealed class GameObject : Object
 	public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 	public Component GetComponent(Type type) => m_Components.FirstOrDefault(type.IsInstanceOfType);
 	public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-	public Component[] GetComponents(Type type) => m_Components.Where(type.IsInstanceOfType).ToArray();
 	public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
 	internal IEnumerable<GameObject> Tree(bool includeInactive)
 	{
@@ -62,9 +59,7 @@ public sealed class GameObject : Object
 		foreach (var ch in transform.m_Children.ToArray())
 			foreach (var g in ch.gameObject.Tree(includeInactive)) yield return g;
 	}
-	public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-	public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 	public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 	public static GameObject Find(string name)
 	{
@@ -86,13 +81,9 @@ public class Component : Object
 	public GameObject gameObject => m_GameObject;
 	public Transform transform => m_GameObject?.transform;
 	public string tag => m_GameObject.tag;
-	public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 	public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-	public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
 	public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-	public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentInChildren(type, includeInactive);
 	public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-	public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentsInChildren(type, includeInactive);
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 }
 public class Behaviour : Component

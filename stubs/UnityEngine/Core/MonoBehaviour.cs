@@ -7,14 +7,8 @@ using System.Reflection;
 namespace UnityEngine;
 public class MonoBehaviour : Behaviour
 {
-	public Coroutine StartCoroutine(IEnumerator routine)
-	{
-		if (gameObject.activeInHierarchy) return Coroutine.Start(this, routine);
-		Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-		return null;
-	}
+	public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(this, routine);
 	public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-	public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutine.s_All.Where(c => c.m_Owner == this && c.m_Root == routine)) c.m_Done = true; }
 	public void StopAllCoroutines() { foreach (var c in Coroutine.s_All.Where(c => c.m_Owner == this)) c.m_Done = true; }
 }
 public class YieldInstruction { }
@@ -40,7 +34,6 @@ public sealed class Coroutine : YieldInstruction
 {
 	internal static readonly List<Coroutine> s_All = new();
 	internal MonoBehaviour m_Owner;
-	internal IEnumerator m_Root;
 	internal readonly Stack<IEnumerator> m_Stack = new();
 	internal object m_Wait;
 	internal float m_Until;
@@ -48,7 +41,7 @@ public sealed class Coroutine : YieldInstruction
 	internal bool m_Done;
 	internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 	{
-		var co = new Coroutine { m_Owner = owner, m_Root = routine };
+		var co = new Coroutine { m_Owner = owner };
 		co.m_Stack.Push(routine);
 		s_All.Add(co);
 		co.Step();

@@ -53,8 +53,6 @@ internal static class ResourceLoader
 		JsonElement v;
 		var go = new GameObject(json.TryGetProperty("name", out v) ? v.GetString() : defaultName);
 		if (json.TryGetProperty("active", out v)) go.m_Active = v.GetBoolean();
-		if (json.TryGetProperty("tag", out v)) go.tag = v.GetString();
-		if (json.TryGetProperty("layer", out v)) go.layer = v.ValueKind == JsonValueKind.Number ? v.GetInt32() : LayerMask.NameToLayer(v.GetString());
 		var claimed = new HashSet<Component>();
 		if (json.TryGetProperty("components", out v))
 			foreach (var c in v.EnumerateArray())
@@ -78,11 +76,6 @@ internal static class ResourceLoader
 				f = t.GetField(p.Name, All | BindingFlags.DeclaredOnly);
 			if (f != null && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.DeclaringType.Assembly == typeof(Object).Assembly))
 				f.SetValue(target, Convert(p.Value, f.FieldType, ctx, f.GetValue(target)));
-			else if (target.GetType().GetProperty(p.Name)?.SetMethod?.IsPublic == true)
-			{
-				var prop = target.GetType().GetProperty(p.Name);
-				prop.SetValue(target, Convert(p.Value, prop.PropertyType, ctx, prop.CanRead ? prop.GetValue(target) : null));
-			}
 			else Debug.LogWarning("Resources/" + ctx.file + ": " + target.GetType().Name + " has no field " + p.Name);
 		}
 	}

@@ -12,7 +12,7 @@ public static class SceneManager
 	internal static void Load(string name)
 	{
 		int index = EngineLoop.s_Scenes.FindIndex(s => s.Key == name);
-		if (index < 0) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
+		if (index < 0) { Debug.LogError("No scene named " + name + " in this build"); return; }
 		foreach (var g in GameObject.Live().Where(g => g.transform.parent is null && !g.m_DontDestroy)) EngineLoop.DestroyNow(g);
 		EngineLoop.s_Scenes[index].Value();
 		sceneLoaded?.Invoke(new Scene(), LoadSceneMode.Single);

@@ -26,8 +26,6 @@ public class Transform : Component, IEnumerable
 	}
 	public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale);
 	public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value, Vector3.up); } }
-	public Vector3 right => rotation * Vector3.right;
-	public Vector3 up => rotation * Vector3.up;
 	public Transform root { get { var t = this; while (t.m_Parent is not null) t = t.m_Parent; return t; } }
 	public int childCount => m_Children.Count;
 	public Transform GetChild(int index) => m_Children[index];

@@ -10,7 +10,7 @@ namespace UnityEngine
     }
     public static class QualitySettings
     {
-        public static readonly string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+        public static readonly string[] names = { "Level 1", "Level 2", "Level 3", "Level 4", "Level 5", "Level 6" };
         public static int vSyncCount = 1, antiAliasing;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
     }

@@ -29,7 +29,6 @@ namespace UnityEngine
         public override bool keepWaiting => !isDone;
         public byte[] bytes => task.IsCompletedSuccessfully ? task.Result : new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
-        public string error => !isDone || task.IsCompletedSuccessfully ? null : (task.Exception?.InnerException?.Message ?? "Request failed");
         public void Dispose() { }
     }
 }

@@ -23,19 +23,16 @@ public class NetworkWriter
 	public byte[] ToArray() => m_Stream.ToArray();
 	public void Write(byte value) => w.Write(value);
 	public void Write(short value) => w.Write(value);
-	public void Write(ushort value) => w.Write(value);
 	public void Write(int value) => w.Write(value);
 	public void Write(uint value) => w.Write(value);
 	public void Write(long value) => w.Write(value);
 	public void Write(ulong value) => w.Write(value);
 	public void Write(float value) => w.Write(value);
-	public void Write(double value) => w.Write(value);
 	public void Write(bool value) => w.Write(value);
 	public void Write(string value) => w.Write(value ?? "");
 	public void Write(Vector3 value) { Write(value.x); Write(value.y); Write(value.z); }
 	public void Write(Quaternion value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
 	public void Write(NetworkInstanceId value) => Write(value.Value);
-	public void Write(MessageBase msg) => msg.Serialize(this);
 }
 public class NetworkReader
 {
@@ -43,13 +40,11 @@ public class NetworkReader
 	public NetworkReader(byte[] buffer) { r = new BinaryReader(new MemoryStream(buffer ?? new byte[0], false)); }
 	public byte ReadByte() => r.ReadByte();
 	public short ReadInt16() => r.ReadInt16();
-	public ushort ReadUInt16() => r.ReadUInt16();
 	public int ReadInt32() => r.ReadInt32();
 	public uint ReadUInt32() => r.ReadUInt32();
 	public long ReadInt64() => r.ReadInt64();
 	public ulong ReadUInt64() => r.ReadUInt64();
 	public float ReadSingle() => r.ReadSingle();
-	public double ReadDouble() => r.ReadDouble();
 	public bool ReadBoolean() => r.ReadBoolean();
 	public string ReadString() => r.ReadString();
 	public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
@@ -66,13 +61,13 @@ public struct NetworkInstanceId
 	public bool IsEmpty() => m_Value == 0;
 	public override bool Equals(object obj) => obj is NetworkInstanceId o && o.m_Value == m_Value;
 	public override int GetHashCode() => (int)m_Value;
-	public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value == b.m_Value;
-	public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value != b.m_Value;
 	public override string ToString() => m_Value.ToString();
 }
+// The stand-in's own message ids, below the game's own (MessageIDs start at 201). ClientScene handles the ids up to Rpc.
 public class MsgType
 {
-	public const short ObjectDestroy = 1, Rpc = 2, ObjectSpawn = 3, Owner = 4, Command = 5, UpdateVars = 8, InternalHighest = 31,
-		Connect = 32, Disconnect = 33, Error = 34, Ready = 35, NotReady = 36, AddPlayer = 37, RemovePlayer = 38, Scene = 39, Highest = 47;
+	internal const short ObjectSpawn = 1, ObjectDestroy = 2, Owner = 3, UpdateVars = 4, Rpc = 5, Command = 6,
+		Disconnect = 8, Error = 9, Ready = 10, NotReady = 11, AddPlayer = 12, Scene = 13;
+	public const short Connect = 7;
 }
-public enum NetworkError { Ok, WrongHost, WrongConnection, WrongChannel, NoResources, BadMessage, Timeout, MessageToLong, WrongOperation, VersionMismatch, CRCMismatch, DNSFailure, UsageError }
+public enum NetworkError { Ok, WrongConnection, BadMessage, Timeout, DNSFailure }

@@ -15,12 +15,7 @@ public class NetworkClient
 	public bool isConnected { get; internal set; }
 	public NetworkClient() { allClients.Add(this); active = true; Net.Hook(); }
 	public void RegisterHandler(short msgType, NetworkMessageDelegate handler) => m_Handlers[msgType] = handler;
-	public bool Send(short msgType, MessageBase msg)
-	{
-		if (m_Connection != null && isConnected) return m_Connection.Send(msgType, msg);
-		Debug.LogError("NetworkClient Send when not connected to a server");
-		return false;
-	}
+	public bool Send(short msgType, MessageBase msg) => m_Connection.Send(msgType, msg);
 	public void Connect(string serverIp, int serverPort)
 	{
 		var peer = new Peer(m_Queue, serverIp);
@@ -58,9 +53,8 @@ public class NetworkClient
 	void Dispatch(short msgType, byte[] data)
 	{
 		var msg = new NetworkMessage { msgType = msgType, conn = m_Connection, reader = new NetworkReader(data) };
-		if (msgType <= MsgType.InternalHighest) Net.Guard(() => ClientScene.Handle(msg));
+		if (msgType <= MsgType.Rpc) Net.Guard(() => ClientScene.Handle(msg));
 		else if (m_Handlers.TryGetValue(msgType, out var handler)) Net.Guard(() => handler(msg));
-		else if (msgType > MsgType.Error) Debug.LogError("Unknown message ID " + msgType + " connId:" + msg.conn.connectionId);
 	}
 }
 // The host's own client: no socket; what it sends reaches the server at once, what the server sends reaches it on the next frame.
@@ -78,9 +72,7 @@ internal sealed class LocalClient : NetworkClient
 }
 public static class ClientScene
 {
-	static readonly List<PlayerController> s_LocalPlayers = new();
 	static readonly Dictionary<string, GameObject> s_Prefabs = new();
-	public static List<PlayerController> localPlayers => s_LocalPlayers;
 	public static bool ready { get; private set; }
 	public static NetworkConnection readyConnection { get; private set; }
 	public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get; } = new();
@@ -92,13 +84,10 @@ public static class ClientScene
 		name = Net.PrefabName(name);
 		if (s_Prefabs.TryGetValue(name, out var prefab) && prefab != null) return prefab;
 		var nm = NetworkManager.singleton;
-		if (nm == null) return null;
-		return new[] { nm.playerPrefab }.Concat(nm.spawnPrefabs ?? new List<GameObject>()).FirstOrDefault(p => p != null && p.name == name);
+		return nm != null && nm.playerPrefab != null && nm.playerPrefab.name == name ? nm.playerPrefab : null;
 	}
 	public static bool Ready(NetworkConnection conn)
 	{
-		if (ready) { Debug.LogError("A connection has already been set as ready. There can only be one."); return false; }
-		if (conn == null) { Debug.LogError("Ready() called with invalid connection object: conn=null"); return false; }
 		conn.Send(MsgType.Ready, new EmptyMessage());
 		ready = conn.isReady = true;
 		readyConnection = conn;
@@ -110,27 +99,15 @@ public static class ClientScene
 	public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId, MessageBase extraMessage)
 	{
 		if (readyConn != null) { ready = true; readyConnection = readyConn; }
-		if (!ready) { Debug.LogError("Must call AddPlayer() with a connection the first time to become ready."); return false; }
-		if (playerControllerId < s_LocalPlayers.Count && s_LocalPlayers[playerControllerId].gameObject != null)
-		{
-			Debug.LogWarning("ClientScene::AddPlayer: playerControllerId of " + playerControllerId + " already in use.");
-			return false;
-		}
 		var msg = new AddPlayerMessage { playerControllerId = playerControllerId };
 		if (extraMessage != null) { msg.msgData = Net.Bytes(extraMessage.Serialize); msg.msgSize = msg.msgData.Length; }
 		readyConnection.Send(MsgType.AddPlayer, msg);
 		return true;
 	}
-	internal static void AddLocalPlayer(NetworkIdentity uv, short playerControllerId, NetworkConnection toServer)
+	internal static void AddLocalPlayer(NetworkIdentity uv, NetworkConnection toServer)
 	{
-		while (playerControllerId >= s_LocalPlayers.Count) s_LocalPlayers.Add(new PlayerController());
-		var pc = new PlayerController { gameObject = uv.gameObject, unetView = uv, playerControllerId = playerControllerId };
-		s_LocalPlayers[playerControllerId] = pc;
-		toServer?.SetPlayerController(pc);
 		uv.connectionToServer = toServer;
-		uv.playerControllerId = playerControllerId;
-		uv.isLocalPlayer = uv.hasAuthority = true;
-		uv.Each(b => b.OnStartAuthority());
+		uv.isLocalPlayer = true;
 		uv.Each(b => b.OnStartLocalPlayer());
 	}
 	public static void DestroyAllClientObjects() { foreach (var uv in objects.Values.ToArray()) if (uv != null) Object.Destroy(uv.gameObject); objects.Clear(); }
@@ -138,7 +115,7 @@ public static class ClientScene
 	{
 		if (readyConnection == conn && ready) { ready = false; readyConnection = null; }
 	}
-	internal static void Shutdown() { objects.Clear(); s_LocalPlayers.Clear(); s_Prefabs.Clear(); ready = false; readyConnection = null; }
+	internal static void Shutdown() { objects.Clear(); s_Prefabs.Clear(); ready = false; readyConnection = null; }
 	internal static void Handle(NetworkMessage msg)
 	{
 		var r = msg.reader;
@@ -148,15 +125,13 @@ public static class ClientScene
 		else if (msg.msgType == MsgType.Owner)
 		{
 			var uv = Find(r.ReadNetworkId());
-			short id = r.ReadInt16();
-			if (uv != null) AddLocalPlayer(uv, id, msg.conn);
+			if (uv != null) AddLocalPlayer(uv, msg.conn);
 		}
 		else if (msg.msgType == MsgType.ObjectDestroy)
 		{
 			var uv = Find(r.ReadNetworkId());
 			if (uv == null) return;
 			objects.Remove(uv.netId);
-			uv.Each(b => b.OnNetworkDestroy());
 			Object.Destroy(uv.gameObject);
 		}
 	}
@@ -167,7 +142,6 @@ public static class ClientScene
 		var uv = Find(netId);
 		if (uv != null) { uv.transform.position = pos; Net.ReadState(r, uv); return; }
 		var prefab = FindPrefab(name);
-		if (prefab == null) { Debug.LogError("Failed to spawn server object " + name + ", did you forget to add it to the NetworkManager?"); return; }
 		uv = Net.Identity((GameObject)Object.Instantiate(prefab, pos, rot));
 		uv.netId = netId; uv.prefab = prefab; uv.isClient = true; uv.connectionToServer = msg.conn;
 		objects[netId] = uv;

@@ -10,10 +10,8 @@ public sealed class NetworkIdentity : MonoBehaviour
 	public bool isServer => m_IsServer && NetworkServer.active;
 	[field: NonSerialized] public bool isClient { get; internal set; }
 	[field: NonSerialized] public bool isLocalPlayer { get; internal set; }
-	[field: NonSerialized] public bool hasAuthority { get; internal set; }
 	[field: NonSerialized] public NetworkConnection connectionToClient { get; internal set; }
 	[field: NonSerialized] public NetworkConnection connectionToServer { get; internal set; }
-	[field: NonSerialized] public short playerControllerId { get; internal set; } = -1;
 	internal NetworkBehaviour[] Behaviours => GetComponents<NetworkBehaviour>();
 	internal void Each(Action<NetworkBehaviour> f) { foreach (var b in Behaviours) Net.Guard(() => f(b)); }
 	void Awake() { prefab = ClientScene.FindPrefab(name); }
@@ -28,16 +26,12 @@ public class NetworkBehaviour : MonoBehaviour
 	public bool isServer => Identity.isServer;
 	public bool isClient => Identity.isClient;
 	public bool isLocalPlayer => Identity.isLocalPlayer;
-	public bool hasAuthority => Identity.hasAuthority;
 	public NetworkInstanceId netId => Identity.netId;
 	public NetworkConnection connectionToClient => Identity.connectionToClient;
 	public NetworkConnection connectionToServer => Identity.connectionToServer;
-	public short playerControllerId => Identity.playerControllerId;
 	public virtual void OnStartServer() { }
 	public virtual void OnStartClient() { }
 	public virtual void OnStartLocalPlayer() { }
-	public virtual void OnStartAuthority() { }
-	public virtual void OnNetworkDestroy() { }
 	// As the weaver's SyncVar setter: on a host the hook runs once; the field is set here, and a change made on the server reaches every client's copy.
 	protected void SetSyncVar<T>(string fieldName, T value)
 	{
@@ -57,14 +51,11 @@ public class NetworkBehaviour : MonoBehaviour
 	protected void SendCommand(string methodName, params object[] args)
 	{
 		if (isServer) { Net.Call(this, Net.Method(GetType(), methodName, args.Length), args); return; }
-		var conn = ClientScene.readyConnection ?? connectionToServer;
-		if (conn == null) Debug.LogError("Send command attempted with no client running [client=" + connectionToServer + "].");
-		else conn.SendBytes(MsgType.Command, Net.CallBytes(this, methodName, args));
+		(ClientScene.readyConnection ?? connectionToServer).SendBytes(MsgType.Command, Net.CallBytes(this, methodName, args));
 	}
 	protected void SendRpc(string methodName, params object[] args)
 	{
-		if (!NetworkServer.active) Debug.LogError("RPC Function " + methodName + " called on client.");
-		else NetworkServer.Broadcast(MsgType.Rpc, Net.CallBytes(this, methodName, args), true);
+		NetworkServer.Broadcast(MsgType.Rpc, Net.CallBytes(this, methodName, args), true);
 	}
 }
 public class SyncVarAttribute : Attribute { public string hook; }

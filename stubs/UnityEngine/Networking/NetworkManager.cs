@@ -1,6 +1,4 @@
 // Stand-in for UNET's NetworkManager (UnityEngine.Networking): starts server, client or host and fires UNET's callbacks.
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Networking.Match;
 using UnityEngine.Networking.NetworkSystem;
 using UnityEngine.SceneManagement;
@@ -17,10 +15,8 @@ public class NetworkManager : MonoBehaviour
 	public int matchPort = 7777;
 	public NetworkMatch matchMaker;
 	public GameObject playerPrefab;
-	public List<GameObject> spawnPrefabs = new();
 	public bool autoCreatePlayer = true;
 	int m_SceneFrame;
-	void Awake() => InitializeSingleton();
 	void InitializeSingleton()
 	{
 		if (singleton == this) return;
@@ -40,7 +36,7 @@ public class NetworkManager : MonoBehaviour
 		InitializeSingleton();
 		OnStartServer();
 		NetworkServer.s_MaxConnections = maxConnections;
-		if (!NetworkServer.Listen(networkPort)) { Debug.LogError("StartServer listen failed."); return false; }
+		if (!NetworkServer.Listen(networkPort)) return false;
 		RegisterServerMessages();
 		return true;
 	}
@@ -55,7 +51,6 @@ public class NetworkManager : MonoBehaviour
 	}
 	public virtual NetworkClient StartHost()
 	{
-		OnStartHost();
 		if (!StartServer()) return null;
 		networkAddress = "localhost";
 		client = ClientScene.ConnectLocalServer();
@@ -72,13 +67,7 @@ public class NetworkManager : MonoBehaviour
 		ClientScene.DestroyAllClientObjects();
 	}
 	public bool IsClientConnected() => client != null && client.isConnected;
-	public virtual void ServerChangeScene(string newSceneName)
-	{
-		NetworkServer.SetAllClientsNotReady();
-		networkSceneName = newSceneName;
-		NetworkServer.SendToAll(MsgType.Scene, new StringMessage(newSceneName));
-		OnServerSceneChanged(newSceneName);
-	}
+	public virtual void ServerChangeScene(string newSceneName) { }
 	void RegisterServerMessages()
 	{
 		NetworkServer.RegisterHandler(MsgType.Connect, m =>
@@ -100,7 +89,7 @@ public class NetworkManager : MonoBehaviour
 	{
 		c.RegisterHandler(MsgType.Connect, m => OnClientConnect(m.conn));
 		c.RegisterHandler(MsgType.Disconnect, m => OnClientDisconnect(m.conn));
-		c.RegisterHandler(MsgType.NotReady, m => { ClientScene.SetNotReady(); OnClientNotReady(m.conn); });
+		c.RegisterHandler(MsgType.NotReady, m => ClientScene.SetNotReady());
 		c.RegisterHandler(MsgType.Error, m => OnClientError(m.conn, m.ReadMessage<ErrorMessage>().errorCode));
 		c.RegisterHandler(MsgType.Scene, m =>
 		{
@@ -109,38 +98,19 @@ public class NetworkManager : MonoBehaviour
 			SceneManager.LoadScene(networkSceneName = scene);
 			m_SceneFrame = Time.frameCount;
 		});
-		foreach (var p in new[] { playerPrefab }.Concat(spawnPrefabs ?? new List<GameObject>())) if (p != null) ClientScene.RegisterPrefab(p);
+		if (playerPrefab != null) ClientScene.RegisterPrefab(playerPrefab);
 	}
 	public virtual void OnServerConnect(NetworkConnection conn) { }
-	public virtual void OnServerDisconnect(NetworkConnection conn)
-	{
-		NetworkServer.DestroyPlayersForConnection(conn);
-		if (conn.lastError != NetworkError.Ok) Debug.LogError("ServerDisconnected due to error: " + conn.lastError);
-	}
+	public virtual void OnServerDisconnect(NetworkConnection conn) => NetworkServer.DestroyPlayersForConnection(conn);
 	public virtual void OnServerReady(NetworkConnection conn) => NetworkServer.SetClientReady(conn);
-	public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)
-	{
-		if (playerPrefab == null) Debug.LogError("The PlayerPrefab is empty on the NetworkManager.");
-		else NetworkServer.AddPlayerForConnection(conn, (GameObject)Instantiate(playerPrefab), playerControllerId);
-	}
-	public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId, NetworkReader extraMessageReader) => OnServerAddPlayer(conn, playerControllerId);
-	public virtual void OnServerRemovePlayer(NetworkConnection conn, PlayerController player) { if (player.gameObject != null) NetworkServer.Destroy(player.gameObject); }
+	public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId) { }
+	public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId, NetworkReader extraMessageReader) { }
+	public virtual void OnServerRemovePlayer(NetworkConnection conn, PlayerController player) { }
 	public virtual void OnServerError(NetworkConnection conn, int errorCode) { }
-	public virtual void OnServerSceneChanged(string sceneName) { }
 	public virtual void OnClientConnect(NetworkConnection conn) { ClientScene.Ready(conn); if (autoCreatePlayer) ClientScene.AddPlayer(0); }
-	public virtual void OnClientDisconnect(NetworkConnection conn)
-	{
-		StopClient();
-		if (conn.lastError != NetworkError.Ok) Debug.LogError("ClientDisconnected due to error: " + conn.lastError);
-	}
+	public virtual void OnClientDisconnect(NetworkConnection conn) => StopClient();
 	public virtual void OnClientError(NetworkConnection conn, int errorCode) { }
-	public virtual void OnClientNotReady(NetworkConnection conn) { }
-	public virtual void OnClientSceneChanged(NetworkConnection conn)
-	{
-		ClientScene.Ready(conn);
-		if (autoCreatePlayer && !ClientScene.localPlayers.Any(p => p.gameObject != null)) ClientScene.AddPlayer(0);
-	}
-	public virtual void OnStartHost() { }
+	public virtual void OnClientSceneChanged(NetworkConnection conn) { }
 	public virtual void OnStartServer() { }
 	public virtual void OnStartClient(NetworkClient client) { }
 	public virtual void OnStopHost() { }

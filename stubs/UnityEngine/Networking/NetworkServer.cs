@@ -71,7 +71,6 @@ public static class NetworkServer
 		var msg = new NetworkMessage { msgType = msgType, conn = conn, reader = new NetworkReader(data) };
 		if (msgType == MsgType.Command) Net.Guard(() => Net.RunCall(msg.reader, Find));
 		else if (s_Handlers.TryGetValue(msgType, out var handler)) Net.Guard(() => handler(msg));
-		else if (msgType > MsgType.Error) Debug.LogError("Unknown message ID " + msgType + " connId:" + conn.connectionId);
 	}
 	internal static NetworkIdentity Find(NetworkInstanceId netId) => Net.Live(objects, netId);
 	internal static NetworkConnection AddLocalClient(NetworkClient localClient)
@@ -98,11 +97,7 @@ public static class NetworkServer
 	{
 		foreach (var c in s_Connections.ToArray()) if (c != null && c.isReady && (withLocal || !c.isLocal)) c.SendBytes(msgType, data);
 	}
-	public static void SendToClient(int connectionId, short msgType, MessageBase msg)
-	{
-		if (connectionId >= 0 && connectionId < s_Connections.Count && s_Connections[connectionId] != null) s_Connections[connectionId].Send(msgType, msg);
-		else Debug.LogError("Failed to send message to connection ID " + connectionId);
-	}
+	public static void SendToClient(int connectionId, short msgType, MessageBase msg) => s_Connections[connectionId].Send(msgType, msg);
 	public static bool SendToAll(short msgType, MessageBase msg)
 	{
 		var data = Net.Bytes(msg.Serialize);
@@ -112,7 +107,6 @@ public static class NetworkServer
 	}
 	public static void Spawn(GameObject obj)
 	{
-		if (!active) { Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active."); return; }
 		var uv = Net.Identity(obj);
 		if (uv.netId.IsEmpty()) uv.netId = new NetworkInstanceId(s_NextNetId++);
 		if (uv.prefab == null) uv.prefab = ClientScene.FindPrefab(obj.name);
@@ -129,14 +123,12 @@ public static class NetworkServer
 		w.Write(uv.transform.position); w.Write(uv.transform.rotation);
 		Net.WriteState(w, uv);
 	});
-	public static void Destroy(GameObject obj) { var uv = obj == null ? null : obj.GetComponent<NetworkIdentity>(); if (uv != null) Unspawn(uv, true); }
 	internal static void Unspawn(NetworkIdentity uv, bool destroyObject)
 	{
 		if (objects.Remove(uv.netId))
 		{
 			Broadcast(MsgType.ObjectDestroy, Net.Bytes(w => w.Write(uv.netId)), false);
 			if (localClientActive) ClientScene.objects.Remove(uv.netId);
-			uv.Each(b => b.OnNetworkDestroy());
 		}
 		if (destroyObject) Object.Destroy(uv.gameObject);
 	}
@@ -148,18 +140,12 @@ public static class NetworkServer
 	public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
 	{
 		var uv = Net.Identity(player);
-		if (playerControllerId < conn.playerControllers.Count && conn.playerControllers[playerControllerId].gameObject != null)
-		{
-			Debug.LogError("AddPlayer: player object already exists for playerControllerId of " + playerControllerId);
-			return false;
-		}
-		conn.SetPlayerController(new PlayerController { gameObject = player, unetView = uv, playerControllerId = playerControllerId });
+		conn.SetPlayerController(new PlayerController { gameObject = player, playerControllerId = playerControllerId });
 		uv.connectionToClient = conn;
-		uv.playerControllerId = playerControllerId;
 		SetClientReady(conn);
 		Spawn(player);
-		if (conn.isLocal) ClientScene.AddLocalPlayer(uv, playerControllerId, s_LocalClient.connection);
-		else conn.SendBytes(MsgType.Owner, Net.Bytes(w => { w.Write(uv.netId); w.Write(playerControllerId); }));
+		if (conn.isLocal) ClientScene.AddLocalPlayer(uv, s_LocalClient.connection);
+		else conn.SendBytes(MsgType.Owner, Net.Bytes(w => w.Write(uv.netId)));
 		return true;
 	}
 	public static void SetClientReady(NetworkConnection conn)
@@ -169,7 +155,6 @@ public static class NetworkServer
 		if (!conn.isLocal) foreach (var uv in objects.Values.ToArray()) if (uv != null) conn.SendBytes(MsgType.ObjectSpawn, SpawnBytes(uv));
 	}
 	public static void SetClientNotReady(NetworkConnection conn) { if (!conn.isReady) return; conn.isReady = false; conn.Send(MsgType.NotReady, new EmptyMessage()); }
-	public static void SetAllClientsNotReady() { foreach (var c in s_Connections.ToArray()) if (c != null) SetClientNotReady(c); }
 	public static void ClearLocalObjects() => objects.Clear();
 	public static void DisconnectAll() { foreach (var c in s_Connections.ToArray()) if (c != null && !c.isLocal) c.Disconnect(); RemoveLocalClient(); }
 	public static void Reset() => Shutdown();

@@ -133,7 +133,7 @@ internal static class Net
 	internal static void RunCall(NetworkReader r, Func<NetworkInstanceId, NetworkIdentity> find)
 	{
 		var uv = find(r.ReadNetworkId()); int index = r.ReadInt32(); string name = r.ReadString(); int argc = r.ReadByte();
-		if (uv == null) { Debug.LogWarning("Did not find target for " + name + " message"); return; }
+		if (uv == null) return;
 		var b = uv.Behaviours[index];
 		var m = Method(b.GetType(), name, argc);
 		Call(b, m, m.GetParameters().Select(p => Read(r, p.ParameterType)).ToArray());
@@ -189,11 +189,10 @@ public class NetworkConnection : IDisposable
 		while (pc.playerControllerId >= playerControllers.Count) playerControllers.Add(new PlayerController());
 		playerControllers[pc.playerControllerId] = pc;
 	}
-	public override string ToString() => "hostId: " + hostId + " connectionId: " + connectionId + " isReady: " + isReady;
+	public override string ToString() => "connection " + connectionId + " (host id " + hostId + ")";
 }
 public class PlayerController
 {
 	public short playerControllerId = -1;
-	public NetworkIdentity unetView;
 	public GameObject gameObject;
 }

@@ -4,10 +4,9 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) => Raycast(new Ray(origin, direction), out hit, maxDistance);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray, out hit, maxDistance, DefaultRaycastLayers);
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray, out hit, maxDistance, ~0);
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
         {
             hit = default(RaycastHit); bool found = false;
@@ -22,8 +21,7 @@ namespace UnityEngine
     }
     public struct LayerMask
     {
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Outline", "VRDrillHandle" };
-        public int value;
+        static readonly string[] names = { "Default", "UI", "Outline", "VRDrillHandle" };
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
     }
 }

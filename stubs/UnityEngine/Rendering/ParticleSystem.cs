@@ -7,7 +7,6 @@ namespace UnityEngine
         MinMaxCurve rate = new MinMaxCurve { constantMin = 10f, constantMax = 10f };
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
         public EmissionModule emission => new EmissionModule { ps = this };
         public struct MinMaxCurve { public float constantMin, constantMax; }
         public struct EmissionModule

@@ -22,18 +22,14 @@ namespace UnityEngine.EventSystems
         public Vector2 position;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
-    public struct RaycastResult { public GameObject gameObject; }
-    public enum EventTriggerType
-    {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected,
-        Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
-    }
+    public struct RaycastResult { }
+    public enum EventTriggerType { PointerEnter }
     public class EventTrigger : MonoBehaviour
     {
         public class TriggerEvent : UnityEvent<BaseEventData> { }
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID;
             public TriggerEvent callback = new TriggerEvent();
         }
         public List<Entry> triggers = new List<Entry>();

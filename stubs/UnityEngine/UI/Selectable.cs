@@ -28,7 +28,7 @@ namespace UnityEngine.UI
     }
     public class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, Name, Password }
         public class SubmitEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit = new SubmitEvent();
         public ContentType contentType;

@@ -4,14 +4,13 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        [System.NonSerialized] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         string state = "";
         float startTime;
         int playFrame = -1;
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; startTime = normalizedTime; playFrame = Time.frameCount; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { name = state, normalizedTime = playFrame >= 0 && Time.frameCount > playFrame ? 1f : startTime };
-        public void SetBool(string n, bool v) { bools[n] = v; }
+        public void SetBool(string n, bool v) { }
     }
     public struct AnimatorStateInfo
     {

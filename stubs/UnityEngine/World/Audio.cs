@@ -10,7 +10,6 @@ namespace UnityEngine
         float started = -1f;
         public bool isPlaying => started >= 0f && clip != null && (loop || Time.time == started || Time.time - started < clip.length);
         public void Play() { if (clip == null) return; started = Time.time; Log(clip); }
-        public void Stop() { started = -1f; }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Log(c); }
         static void Log(AudioClip c) { Debug.Log("[audio] " + c.name); }
