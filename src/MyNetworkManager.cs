@@ -347,7 +347,7 @@ public class MyNetworkManager : NetworkManager
 
 	public void SendChatMessage(string msg, ChatMessageType type=ChatMessageType.Chat) {
 		string[] param = msg.Split (' ');
-		if (param.Length > 0) {
+		if (param.Length > 0 && type == ChatMessageType.Chat) {
 			// Help
 			if (param[0].ToUpper() == "/HELP" || param[0].ToUpper() == "/H") {
 				string helpMessage = "______Help______\n/help, /h - Help\n/players - Show players\n/kick [name | id] - Kick player using name or id received from /players\n/nextmap End current competition\n______When playing on dedicated server______\n/admin [password] - Get admin rights\n/setnextmap [map] [game mode] [season] [time of day] [competition time]\n/start - Immediately start next competition";
@@ -366,7 +366,7 @@ public class MyNetworkManager : NetworkManager
 			}
 		}
 
-		if(msg.StartsWith ("/")) {
+		if(type == ChatMessageType.Chat && msg.StartsWith ("/")) {
 			type = ChatMessageType.Command;
 			if (Configure.Instance.Dedicated || playerManager.isServer) {
 				ProcessAdminCommand(param, client.connection);
@@ -865,7 +865,7 @@ public class MyNetworkManager : NetworkManager
 
 		CompetitionSetupMessage msg = netMsg.ReadMessage<CompetitionSetupMessage>();
 
-		playerManager.NetworkfishFights = msg.fishFights;
+		if(playerManager != null) playerManager.NetworkfishFights = msg.fishFights;
 
 		Configure.Instance.ActiveLevel = msg.level;
 		Game.CurrentCompetition = new Competition(msg.level, msg.timeOfDay, msg.competitionType, msg.season, msg.competitionTime, false);

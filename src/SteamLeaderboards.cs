@@ -61,6 +61,7 @@ public class SteamLeaderboards : LeaderboardManager
     public int EntryCount { get; protected set; }
 
     CallResult<LeaderboardFindResult_t> callResult_FindLeaderboard;
+    CallResult<LeaderboardFindResult_t> callResult_FindUploadBoard;
     CallResult<LeaderboardScoresDownloaded_t> callResult_ScoresDownloaded;
     CallResult<LeaderboardScoreUploaded_t> callResult_ScoresUploaded;
 
@@ -68,14 +69,16 @@ public class SteamLeaderboards : LeaderboardManager
 
     ELeaderboardDataRequest downloadLeaderboardType;
     Action<LeaderboardEntry[], int> downloadedLeaderboard;
+    string downloadBoardName;
     int pageNumber;
     public override void DownloadLeaderboard(string boardName, Action<LeaderboardEntry[], int> callback, LeaderboardType leaderboardType, int page)
     {
         boardName = GetBoardName(boardName);
-        FindLeaderboard(boardName);
-        // The callback and request type are stored now and read in OnFindLeaderboard once the
-        // board is found.
+        FindLeaderboard(boardName, false);
+        // The callback, board and request type are stored now and read in OnFindLeaderboard once
+        // the board is found.
         downloadedLeaderboard = callback;
+        downloadBoardName = boardName;
         this.pageNumber = page;
         if (callback != null) {
             switch (leaderboardType) {
@@ -95,16 +98,19 @@ public class SteamLeaderboards : LeaderboardManager
         }
     }
 
-    private void FindLeaderboard(string leaderboardName)
+    private void FindLeaderboard(string leaderboardName, bool upload)
     {
-        // Starting a new find drops the callback for any earlier pending find.
-        if (callResult_FindLeaderboard != null)
-            callResult_FindLeaderboard.Cancel();
+        // Starting a new find drops the callback for the earlier pending find of the same kind; an
+        // upload's find and a download's find do not cancel each other.
+        CallResult<LeaderboardFindResult_t> pending = upload ? callResult_FindUploadBoard : callResult_FindLeaderboard;
+        if (pending != null)
+            pending.Cancel();
 
         // Boards are created on first use, sorted descending, so the largest fish ranks first.
         SteamAPICall_t call = SteamUserStats.FindOrCreateLeaderboard(leaderboardName, ELeaderboardSortMethod.k_ELeaderboardSortMethodDescending, ELeaderboardDisplayType.k_ELeaderboardDisplayTypeNumeric);
-        callResult_FindLeaderboard = CallResult<LeaderboardFindResult_t>.Create();
-        callResult_FindLeaderboard.Set(call, OnFindLeaderboard);
+        pending = CallResult<LeaderboardFindResult_t>.Create();
+        pending.Set(call, OnFindLeaderboard);
+        if (upload) callResult_FindUploadBoard = pending; else callResult_FindLeaderboard = pending;
     }
     
     List<LeaderboardEntry> scoreUpload;
@@ -123,7 +129,7 @@ public class SteamLeaderboards : LeaderboardManager
         scoreUpload.Add(new LeaderboardEntry() { date = DateToInt(System.DateTime.Now), score = score, map = map, fishID = (int)fish, leaderboard = GetBoardName("Monthly") });
         // Only the first queued board is looked up here; OnFindLeaderboard uploads it and removes
         // it from the queue.
-        FindLeaderboard(scoreUpload[0].leaderboard);
+        FindLeaderboard(scoreUpload[0].leaderboard, true);
     }
 
     public void DownloadScores() {
@@ -132,7 +138,6 @@ public class SteamLeaderboards : LeaderboardManager
 
     private void OnFindLeaderboard(LeaderboardFindResult_t result, bool IOFailure)
     {
-        callResult_FindLeaderboard = null;
         // Nothing is uploaded or downloaded when Pirated is set, and any queued scores stay in the
         // queue.
         if (Configure.Instance.Pirated) {
@@ -146,8 +151,11 @@ public class SteamLeaderboards : LeaderboardManager
 
         // Save leaderboard ID for later to be used for upload score and download leaderboard
         currentLeaderboard = result.m_hSteamLeaderboard;
+        // The upload and the download each take only the board that they asked for.
+        string boardName = SteamUserStats.GetLeaderboardName(currentLeaderboard);
 
-        if (scoreUpload != null && scoreUpload.Count > 0) {
+        if (scoreUpload != null && scoreUpload.Count > 0 && scoreUpload[0].leaderboard == boardName) {
+            callResult_FindUploadBoard = null;
             if (callResult_ScoresUploaded != null)
                 callResult_ScoresUploaded.Cancel();
 
@@ -162,7 +170,8 @@ public class SteamLeaderboards : LeaderboardManager
             scoreUpload.RemoveAt(0);
         }
 
-        if (downloadedLeaderboard != null) {
+        if (downloadedLeaderboard != null && downloadBoardName == boardName) {
+            callResult_FindLeaderboard = null;
             if (callResult_ScoresDownloaded != null)
                 callResult_ScoresDownloaded.Cancel();
 
@@ -189,6 +198,7 @@ public class SteamLeaderboards : LeaderboardManager
         if (IOFailure)
         {
             Debug.LogWarning("Failed to load leaderboard");
+            downloadedLeaderboard = null;
             return;
         }
 
@@ -237,7 +247,7 @@ public class SteamLeaderboards : LeaderboardManager
 
         // The second argument is the board's total entry count, which callers can use to work out
         // paging.
-        downloadedLeaderboard(results.ToArray(), SteamUserStats.GetLeaderboardEntryCount(currentLeaderboard));
+        downloadedLeaderboard(results.ToArray(), SteamUserStats.GetLeaderboardEntryCount(result.m_hSteamLeaderboard));
         // Cleared so that a later find for an upload does not download the page again.
         downloadedLeaderboard = null;
     }
@@ -246,7 +256,7 @@ public class SteamLeaderboards : LeaderboardManager
         callResult_ScoresUploaded = null;
         // Chains to the next queued board whether or not this upload succeeded.
         if (scoreUpload.Count > 0) {
-            FindLeaderboard(scoreUpload[0].leaderboard);
+            FindLeaderboard(scoreUpload[0].leaderboard, true);
         }
         if (result.m_bSuccess == 0 || IOFailure) {
             return;

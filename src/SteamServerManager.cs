@@ -118,8 +118,8 @@ public class SteamServerManager : LobbyManager
         }
         else
         {
-            // The handler is added and never removed here, so it runs on every later main menu
-            // load as well.
+            // MainMenuScene runs its load handlers once and then clears them, so the join runs on
+            // the next main menu load only.
             MainMenuScene.onMainMenuLoaded += () =>
             {
                 Configure.Instance.IsOnline = true;
@@ -794,7 +794,7 @@ public class SteamServerManager : LobbyManager
             else external_ip = networkManager.IP;
             Debug.Log("AAAAA " + networkManager.matchPort + " , BBBB " + networkManager.networkPort);
             int port = host.port;
-            string connectString = external_ip + ":" + networkManager.networkPort;
+            string connectString = host.ip + ":" + port;
             SetRichPresence(KEY_PRESENCE_CONNECT, "+connect " + connectString);
         }
     }

@@ -77,6 +77,23 @@ public class LeaderboardTournamentTests
     }
 
     [Fact]
+    public void UploadAndDownloadStartedTogether_EachKeepsToItsOwnBoard()
+    {
+        Start();
+        LeaderboardEntry[] zander = null, pike = null;
+        LeaderboardManager.Instance.UploadScore("FrozenLake", Fishes.Pike, 1500f);
+        LeaderboardManager.Instance.DownloadLeaderboard("Zander", (e, m) => zander = e, LeaderboardType.GLOBAL, 0);
+        GameRun.Frames(20);
+        Assert.Empty(zander);
+        Assert.Equal(1500, Download("Monthly").entries[0].score);
+        LeaderboardManager.Instance.DownloadLeaderboard("Pike", (e, m) => pike = e, LeaderboardType.GLOBAL, 0);
+        LeaderboardManager.Instance.UploadScore("PineBay", Fishes.Zander, 800f);
+        GameRun.Frames(20);
+        Assert.Equal((1500, (int)Fishes.Pike), (Assert.Single(pike).score, pike[0].fishID));
+        Assert.Equal(800, Assert.Single(Download("Zander").entries).score);
+    }
+
+    [Fact]
     public void NextStartShowsTheDaysAndMonthsBestInTheTickerAndTournamentRanksInTheProfile()
     {
         string dataPath = Start();

@@ -187,6 +187,30 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
+    public void CompetitionStartBeforeThePlayerIsSpawned_ClientLoadsTheLevel()
+    {
+        // The test plays a server whose competition runs; it spawns no player for the joiner.
+        NetworkServer.Listen(17319);
+        NetworkServer.RegisterHandler(MessageIDs.CLIENT_SEND_PASSWORD, m => NetworkServer.SendToClient(m.conn.connectionId, MessageIDs.SERVER_SEND_PW_RESULT, new IntegerMessage(1)));
+        NetworkServer.RegisterHandler(MessageIDs.CLIENT_SEND_VERSION, m => NetworkServer.SendToClient(m.conn.connectionId, MessageIDs.SERVER_SEND_VERSION_RESULT, new IntegerMessage(1)));
+        NetworkServer.RegisterHandler(MessageIDs.CLIENT_SCENE_READY, m => NetworkServer.SendToClient(m.conn.connectionId, MessageIDs.START_COMPETITION,
+            new CompetitionSetupMessage { level = "PineBay", competitionType = CompetitionType.MostFish, season = Season.Spring, competitionTime = 5, hasStarted = true }));
+        var eve = Program("Eve", "+connect", "127.0.0.1:17319");
+        Pump(() => Printed(eve, "PineBay: screen is not part of this build"));
+    }
+
+    [Fact]
+    public void JoiningAnotherMachinesServer_FriendsAreToldTheServersAddress()
+    {
+        Server(17320);
+        var manager = Boot();
+        Configure.Instance.IsOnline = true;
+        manager.CreateClient(new HostData { ip = "localhost", port = 17320 });
+        Assert.Equal("+connect localhost:17320", SteamFriends.GetFriendRichPresence(SteamUser.GetSteamID(), "connect"));
+        Pump(() => OnlineLobby.InLobby);
+    }
+
+    [Fact]
     public void ServerConsole_HelpChatPlayersAndKick()
     {
         var server = Server(17312);
@@ -269,6 +293,19 @@ public class OnlineTests : IDisposable
         Pump(() => !Game.CurrentCompetition.hasStarted, 10);
         Assert.True(Game.CurrentCompetition.interrupted);
         Pump(() => Shown("OnlineLobby/Players") == "Player\nDan");
+    }
+
+    [Fact]
+    public void PlayerNamedLikeACommandLeaves_HostSaysSo_RunsNoCommand()
+    {
+        var host = Host(17321);
+        var start = Program("/start", "+connect", "127.0.0.1:17321");
+        Pump(() => host.PlayerList.Length == 2);
+        start.Type("quit");
+        Pump(() => Said("/start left the game"));
+        GameRun.Frames(30);
+        Assert.True(OnlineLobby.InLobby);
+        Assert.Empty(Configure.Instance.ActiveLevel);
     }
 
     [Fact]

@@ -75,7 +75,7 @@ namespace Steamworks
             var list = new List<(StatsStore.Entry, int)>();
             for (int i = Math.Max(from, 0); i <= Math.Min(to, ranked.Count - 1); i++) list.Add((ranked[i], i + 1));
             downloads.Add(list);
-            return Dispatch.Call(false, new LeaderboardScoresDownloaded_t { m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t((ulong)downloads.Count), m_cEntryCount = list.Count });
+            return Dispatch.Call(false, new LeaderboardScoresDownloaded_t { m_hSteamLeaderboard = board, m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t((ulong)downloads.Count), m_cEntryCount = list.Count });
         }
         public static bool GetDownloadedLeaderboardEntry(SteamLeaderboardEntries_t entries, int index, out LeaderboardEntry_t entry, int[] details, int max)
         {
@@ -88,6 +88,7 @@ namespace Steamworks
             return true;
         }
         public static int GetLeaderboardEntryCount(SteamLeaderboard_t board) => Board(StatsStore.Load(), board).Entries.Count;
+        public static string GetLeaderboardName(SteamLeaderboard_t board) => Name(board);
         public static bool RequestCurrentStats()
         {
             mine = StatsStore.Load();
