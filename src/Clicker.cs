@@ -15,7 +15,7 @@ public class Clicker : MonoBehaviour {
 
 	private void Update () {
         // Clicks over any UI element are ignored, and scene hits count only within 250 units.
-        if (Input.GetMouseButtonDown(0) && !IsPointerOverUIObject() && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 250f)) {
+        if (Input.GetMouseButtonDown(0) && !IsPointerOverUIObject() && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, 250f)) {
             var clickable = hit.transform.GetComponent<Clickable>();
             if (clickable != null) {
                 clickable.Clicked(hit);

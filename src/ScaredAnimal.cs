@@ -42,8 +42,11 @@ public abstract class ScaredAnimal : MonoBehaviour
 		navigation = GetComponent<NavMeshAgent> ();
 		startPosition = transform.position;
 
-		// Without a material, footprints stays null and clip names stay unset, so running code
-		// that uses them would fail.
+		idleClipName = idle.name;
+		walkClipName = walk.name;
+		runClipName = run.name;
+
+		// Without a material, footprints stays null, so code that draws prints would fail.
 		if (footprintMaterial == null) {
 			return;
 		}
@@ -51,10 +54,6 @@ public abstract class ScaredAnimal : MonoBehaviour
 		GameObject footprintsHolder = new GameObject ("Footprints");
 		footprints = footprintsHolder.AddComponent<AnimalFootprints> ();
 		footprints.InitMesh (footprintMaterial, footPrintSize);
-
-		idleClipName = idle.name;
-		walkClipName = walk.name;
-		runClipName = run.name;
 	}
 
 	/// <summary>

@@ -41,8 +41,9 @@ public class TimePeriodObject : MonoBehaviour
 			// End includes the whole last day up to 23:59:59.
 			DateTime end = new DateTime (now.Year, date.endMonth, endDay, 23, 59, 59, now.Kind);
 
-			// compare current time to start and end
-			if (now >= start && now <= end) {
+			// compare current time to start and end; a period that ends before it starts runs over
+			// the new year
+			if (start <= end ? (now >= start && now <= end) : (now >= start || now <= end)) {
 				activate = true;
 				break;
 			}
@@ -53,8 +54,8 @@ public class TimePeriodObject : MonoBehaviour
 			if (activateObjects [i]) {
 				activateObjects [i].SetActive (activate);
 				// destroy if not within period
-				if (!activate) {
-					// Out-of-period objects are destroyed, not just hidden.
+				if (!activate && destroyObjects) {
+					// Out-of-period objects are destroyed when destroyObjects is set, else just hidden.
 					Destroy (activateObjects [i]);
 				}
 			}

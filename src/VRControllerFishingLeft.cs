@@ -130,6 +130,12 @@ public class VRControllerFishingLeft : VRControllerBase
         }
     }
 
+    void OnDisable()
+    {
+        // Deactivation stops the movement coroutine, so its handle is cleared for the next stick push.
+        movingDepthIndicator = null;
+    }
+
     IEnumerator MovingTouchIndicator()
     {
         // Ends inside a 0.1 dead zone, clearing the handle so the next stick push restarts it.

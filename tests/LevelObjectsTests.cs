@@ -57,13 +57,13 @@ public class LevelObjectsTests
         Configure.Instance.VR = system != null;
     }
 
-    static ScaredAnimal Animal(Type species, Vector3 at)
+    static ScaredAnimal Animal(Type species, Vector3 at, bool prints = true)
     {
         var go = Off(species.Name, at);
         go.AddComponent<Animation>();
         go.AddComponent<NavMeshAgent>();
         return Wake(go, Set((ScaredAnimal)go.AddComponent(species), "idle", new AnimationClip { name = "idle" }, "walk", new AnimationClip { name = "walk" },
-            "run", new AnimationClip { name = "run" }, "footprintMaterial", new Material { mainTexture = new Texture2D(256, 512) }));
+            "run", new AnimationClip { name = "run" }, "footprintMaterial", prints ? new Material { mainTexture = new Texture2D(256, 512) } : null));
     }
 
     [Fact]
@@ -86,6 +86,10 @@ public class LevelObjectsTests
         Assert.Equal(wolf.fullSpeed, agent.speed);
         GameRun.Until(() => agent.speed == wolf.slowSpeed, 60f, 0.1f);
         Assert.True(Vector3.Distance(player.transform.position, wolf.transform.position) > wolf.safeDistance);
+        // One without footprints plays its idle or walk clip from the start all the same.
+        var anim = Animal(typeof(Fox), new Vector3(100, 0, 50), false).GetComponent<Animation>();
+        Frames(1, 0.1f);
+        Assert.Equal(1f, anim["idle"].normalizedTime + anim["walk"].normalizedTime);
         Configure.Instance.Dedicated = true;
         try { Assert.False(On(Animal(typeof(Rabbit), Vector3.zero))); } finally { Configure.Instance.Dedicated = false; }
     }
@@ -152,14 +156,16 @@ public class LevelObjectsTests
         Frames(1);
         Assert.Equal((false, true), (On(sun), On(lamp)));
         int month = DateTime.Now.Month;
-        foreach (var (from, inPeriod) in new[] { (month, true), (month % 12 + 1, false) })
+        // The third period runs from this month over the new year to the month before it.
+        foreach (var (from, to, destroy, inPeriod) in new[] { (month, month, true, true), (month % 12 + 1, month % 12 + 1, true, false),
+            (month, (month + 10) % 12 + 1, true, true), (month % 12 + 1, month % 12 + 1, false, false) })
         {
             var period = ScriptableObject.CreateInstance<TimePeriod>();
-            period.date = new TimePeriod.TimeStruct { startDay = 1, startMonth = from, endDay = 31, endMonth = from };
+            period.date = new TimePeriod.TimeStruct { startDay = 1, startMonth = from, endDay = 31, endMonth = to };
             GameObject decoration = Off("Decoration"), plain = Obj("Plain"), go = Off("Seasonal");
-            Wake(go, Set(go.AddComponent<TimePeriodObject>(), "activateObjects", new[] { decoration }, "disableObjects", new[] { plain }, "activeDates", new[] { null, period }));
+            Wake(go, Set(go.AddComponent<TimePeriodObject>(), "activateObjects", new[] { decoration }, "disableObjects", new[] { plain }, "activeDates", new[] { null, period }, "destroyObjects", destroy));
             Frames(1);
-            Assert.Equal((inPeriod, inPeriod, !inPeriod), ((bool)decoration, decoration && decoration.activeSelf, plain.activeSelf));
+            Assert.Equal((inPeriod || !destroy, inPeriod, !inPeriod), ((bool)decoration, decoration && decoration.activeSelf, plain.activeSelf));
         }
     }
 
@@ -294,6 +300,33 @@ public class LevelObjectsTests
         trigger();
         Frames(1);
         Assert.Equal((false, Rod.Up), ((bool)shop, logic.MyRodState));
+    }
+
+    [Fact]
+    public void VRLeftController_OculusStickSetsDepth_AlsoAfterTheHandWasHiddenWhileItWasHeld()
+    {
+        GameRun.Reset();
+        Obj("ScreenManager").AddComponent<ScreenManager>();
+        Configure.Instance.PlayerLocationDepth = 10f;
+        InVR("oculus", () =>
+        {
+            var go = Off("Fishing");
+            var meter = Add<DepthMeter>("DepthMeter", go, "indicator", go.transform, "jigMarker", go.transform);
+            var hand = Obj("Left", go);
+            Wake(go, Set(hand.AddComponent<VRControllerFishingLeft>(), "UIObjectPrefab_touch", ControllerModel("Touch", Off("Prefabs")), "scene", Add<FishingScene>("Scene", go, "depthMeter", meter),
+                "model", Obj("Hand", hand), "debugCanvas", Obj("Debug", hand), "handle", Obj("Handle", hand)));
+            Frames(3);
+            var stick = typeof(VRTK.VRTK_ControllerEvents).GetField("TouchpadAxisChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            Action push = () => ((VRTK.ControllerInteractionEventHandler)stick.GetValue(hand.GetComponent<VRTK.VRTK_ControllerEvents>()))(null, new VRTK.ControllerInteractionEventArgs { touchpadAxis = new Vector2(0f, -1f) });
+            push();
+            Frames(20, 0.05f);
+            Assert.Equal(6f, meter.SelectedDepth, 1);
+            hand.SetActive(false);
+            hand.SetActive(true);
+            push();
+            Frames(20, 0.05f);
+            Assert.Equal(7f, meter.SelectedDepth, 1);
+        });
     }
 
     [Fact]
