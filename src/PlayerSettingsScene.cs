@@ -396,7 +396,7 @@ public class PlayerSettingsScene : GameScreen {
         // The money check only decides which popup opens; the purchase itself happens in Buy after
         // the player confirms.
         if (UserPlayerConfigure.Instance.UserInventory.Money >= buyTarget.price) {
-            var popup = ScreenManager.Instance.PushPopup("PopupOkCancel", "#POPUP_TITLE_BUY_CONFIRM", "#POPUP_TITLE_BUY_CONFIRM", string.Empty);
+            var popup = ScreenManager.Instance.PushPopup("PopupOkCancel", "#POPUP_TITLE_BUY_CONFIRM", "#POPUP_BUY_CONFIRM", string.Empty);
             popup.OnClose += (ok) => {
                 if (ok) {
                     // Marked dirty before buying so the panels rebuild with the new ownership on

@@ -33,11 +33,10 @@ public class ShopEquipmentPanel : EquipmentPanel
         yield return new WaitForEndOfFrame();
         if (clickBlocker != null)
         {
-            // Clicking outside the window closes it. The blocker starts hidden.
-            clickBlocker.onClick.AddListener(delegate
-            {
-                CloseWindow();
-            });
+            // Clicking outside the window closes it, once however often the panel is rebuilt. The
+            // blocker starts hidden.
+            clickBlocker.onClick.RemoveListener(CloseWindow);
+            clickBlocker.onClick.AddListener(CloseWindow);
             clickBlocker.gameObject.SetActive(false);
         }
 
@@ -72,7 +71,9 @@ public class ShopEquipmentPanel : EquipmentPanel
                 break;
         }
 
-        // In the shop, it is possible to buy new items when consumables are bought
+        // In the shop, it is possible to buy new items when consumables are bought; each rebuild
+        // subscribes once.
+        UserPlayerConfigure.Instance.UserInventory.onConsumableGain -= SetDirty;
         UserPlayerConfigure.Instance.UserInventory.onConsumableGain += SetDirty;
     }
 

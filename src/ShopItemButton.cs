@@ -118,7 +118,9 @@ public class ShopItemButton : EquipmentButton
          */
         SetCheckedImage(UserPlayerConfigure.Instance.UserInventory.IsEquipped(Key));
 
-        UISoundEffects.Instance.PlayOneShot("store_equip");
+        // Only the selected button plays the sound, once per selection.
+        if (btn == this)
+            UISoundEffects.Instance.PlayOneShot("store_equip");
     }
     #endregion
 

@@ -110,7 +110,7 @@ public class ShopItemDetailWindow : PopupWithOkSubmit
         string cont = string.Empty;
         // Fewer than 10 features are listed one per line. Ten or more are read as fish indices for
         // the best-for and ok-for text.
-        if(item.features.Length < 10)
+        if(item.features == null || item.features.Length < 10)
 		{
 			if(item.features != null && item.features.Length > 0)
 			{

@@ -73,8 +73,10 @@ public class TournamentDataManager
 				}
 			}
 
-			// If the saved id matched no tournament, k equals tournaments.Count here and indexing
-			// throws.
+			// A saved id that matches no tournament (one an update removed) leaves nothing ongoing.
+			if (k == tournaments.Count) {
+				return;
+			}
 			tournaments [k].BiggestFishOwner = storage.ReadString ();
 			tournaments [k].biggestFishID = storage.ReadInt ();
 			tournaments [k].biggestFishSize = storage.ReadFloat ();

@@ -208,9 +208,19 @@ public class LeaderboardTournamentTests
             DataManager.Instance.Load();
             Assert.Null(Game.CurrentTournament);
             Assert.Equal(2, all[0].record);
+            // An update that no longer lists the ongoing tournament.
+            t.SetOngoing(1);
+            DataManager.Instance.Save();
+            t.ID += " (removed)";
+            Game.CurrentTournament = null;
+            all[0].record = 0;
+            DataManager.Instance.Load();
+            Assert.Equal(2, all[0].record);
+            Assert.Null(Game.CurrentTournament);
         }
         finally
         {
+            all[1].ID = all[1].ID.Replace(" (removed)", "");
             foreach (Tournament t in all) (t.record, t.hasTournamentEnded) = (0, false);
             Game.CurrentTournament = null;
         }

@@ -1,5 +1,6 @@
 // Shop, player profile and settings from the main menu, and what they keep for the next start.
 using System.IO;
+using System.Reflection;
 using IceEngine;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,11 +85,19 @@ public class ShopProfileSettingsTests
         Assert.Equal(30, Inv.Consumables["bait_1"]);
         Assert.Equal(150, Inv.Money);
         Assert.Equal("30", Text("bait_1/Owned"));
-        Click("bait_1");
+        // The pack bought has both shown panels built anew when they show again.
+        Click("JigsTab");
+        Click("BaitTab");
+        GearData.StoreItem maggots = GearData.GetItem("bait_1");
+        string[] features = maggots.features;
+        maggots.features = null;
+        try { Click("bait_1"); } finally { maggots.features = features; }
+        Assert.Equal("Information\n", Text("PopupBuy/Content"));
         Click("PopupBuy/Cancel");
         Assert.Equal(150, Inv.Money);
         Click("ShopScene/Exit");
         Assert.NotNull(GameObject.Find("Canvas/Store"));
+        Assert.Null(typeof(PlayerInventory).GetField("onConsumableGain", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Inv));
         using (var host = NextStart(data, "click Store", "wait 0.3", "show", "click BaitTab"))
         {
             host.WaitFor("ShopScene/Money: 150");

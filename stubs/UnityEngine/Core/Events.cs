@@ -40,6 +40,7 @@ public abstract class UnityEventBase
 public class UnityEvent : UnityEventBase
 {
 	public void AddListener(UnityAction call) => Add(call);
+	public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
 	public void Invoke() => Fire();
 }
 [Serializable]
