@@ -120,7 +120,9 @@ public class ShopItemButton : EquipmentButton
 
         // Only the selected button plays the sound, once per selection.
         if (btn == this)
+        {
             UISoundEffects.Instance.PlayOneShot("store_equip");
+        }
     }
     #endregion
 

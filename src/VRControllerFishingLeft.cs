@@ -132,7 +132,8 @@ public class VRControllerFishingLeft : VRControllerBase
 
     void OnDisable()
     {
-        // Deactivation stops the movement coroutine, so its handle is cleared for the next stick push.
+        // Deactivation stops the movement coroutine, so its handle is cleared for the next stick
+        // push.
         movingDepthIndicator = null;
     }
 
