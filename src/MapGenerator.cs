@@ -80,6 +80,7 @@ public class MapGenerator : MonoBehaviour
         cam.targetTexture = null;
         RenderTexture.active = null;
         Destroy(rt);
+        Destroy(tmp);
         cam.enabled = false;
         Destroy(generator);
         Destroy(cam.gameObject);

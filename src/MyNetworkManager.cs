@@ -243,7 +243,7 @@ public class MyNetworkManager : NetworkManager
 
 		for(int i=0;i<playerList.Count;i++) {
 			if(playerList[i] == null) {
-				playerList.RemoveAt(i);
+				playerList.RemoveAt(i--);
 			} else if(playerList[i].myID == steamID && playerList[i] != playerManager) {
 				playerList[i].connectionToClient.Dispose();
 				RemoveFromPlayerList(playerList[i]);

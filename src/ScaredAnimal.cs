@@ -79,6 +79,8 @@ public abstract class ScaredAnimal : MonoBehaviour
 		if (idling != null) {
 			StopCoroutine (idling);
 		}
+		// Deactivation also kills the flee coroutine, so wandering must not wait for it.
+		runScared = false;
 	}
 
 	protected virtual void OnTriggerEnter (Collider other)

@@ -178,7 +178,7 @@ public class SchoolOfFish : MonoBehaviour {
             if(schools[i] == school)
             {
                 enabledIndexes.Remove(i);
-                disabledIndexes.Add(i);
+                if (!disabledIndexes.Contains(i)) disabledIndexes.Add(i);
                 break;
             }
         }

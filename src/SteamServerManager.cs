@@ -636,8 +636,9 @@ public class SteamServerManager : LobbyManager
             onHostDataReceived.Invoke(hostData);
             Debug.Log("ServerResponded:" + info.GetServerName() + "(" + info.m_steamID + "," + info.GetMap() + "), desc:" + info.GetGameDescription() + ", ip:" + serverIP + ", ping:" + info.m_nPing);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.Log(" - Couldn't read server details\n" + e.GetType() + e.StackTrace);
         }
     }
 

@@ -11,6 +11,7 @@ public class UserMoneyIndicator : MonoBehaviour
 	Text text;
 	public float timeToAdjust;
 	public float timeToWait;
+	Coroutine adjusting;
 
 	void OnEnable()
 	{
@@ -35,13 +36,16 @@ public class UserMoneyIndicator : MonoBehaviour
 	{
 		if (!text)
 			text = GetComponent<Text>();
+		// A newer amount replaces the easing still running toward an older one.
+		if (adjusting != null)
+			StopCoroutine(adjusting);
 
 		// int.Parse assumes Formatter.Money output parses as a plain integer; from zero the new
 		// amount is shown at once.
 		if (timeToAdjust == 0 || int.Parse(text.text) == 0)
 			text.text = Formatter.Money(money);
 		else
-			StartCoroutine(AdjustMoney(money));
+			adjusting = StartCoroutine(AdjustMoney(money));
 	}
 
 	/// <summary>

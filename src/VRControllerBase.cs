@@ -138,10 +138,13 @@ public class VRControllerBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Does nothing when the chosen tooltip object is not assigned.
+    /// Does nothing when there is no controller model with UI objects, or when the chosen tooltip
+    /// object is not assigned.
     /// </summary>
     public void SetTooltip(Tooltip tooltip, bool active)
     {
+        if (!uiController)
+            return;
         GameObject obj = null;
         switch (tooltip)
         {
@@ -189,7 +192,7 @@ public class VRControllerBase : MonoBehaviour
             SteamVR_Controller.Input((int)trackedController.controllerIndex).TriggerHapticPulse((ushort)Mathf.Lerp(0, MAX_VIBRATION_STR, strength), Valve.VR.EVRButtonId.k_EButton_Axis0);
             if (controllerActions)
             {
-                controllerActions.TriggerHapticPulse(MAX_VIBRATION_STR);
+                controllerActions.TriggerHapticPulse((ushort)Mathf.Lerp(0, MAX_VIBRATION_STR, strength));
             }
             yield return null;
         }
