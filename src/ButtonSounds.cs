@@ -21,8 +21,7 @@ public class ButtonSounds: MonoBehaviour {
       if (!trigger) {
         trigger = gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
       }
-      // AddEvent is a helper shown nowhere here; it binds the private overload, which forwards
-      // hoverSound.
+      // AddEvent (Extensions) binds the private overload, which forwards hoverSound.
       trigger.AddEvent(UnityEngine.EventSystems.EventTriggerType.PointerEnter, PlayHoverSound);
     }
   }

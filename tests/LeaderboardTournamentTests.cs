@@ -1,4 +1,4 @@
-// Leaderboards, the main menu's top catches and tournament records (issue 15).
+// Leaderboards, the main menu's top catches and tournament records.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Level objects (issue 16, part 2): animals, weather, snowballs, VR controllers and pointers, gear box, highlights, UI helpers;
+// Level objects: animals, weather, snowballs, VR controllers and pointers, gear box, highlights, UI helpers;
 // built as a level holds them (serialized fields set before the objects wake) and run frame by frame.
 using System;
 using System.Collections.Generic;
