@@ -112,17 +112,17 @@ public class DedicatedServer : MonoBehaviour
 	/// <summary>
 	/// Input the on input text.
 	/// </summary>
-	/// <param name="obj">Object.</param>
-	private void Input_OnInputText(string obj)
+	/// <param name="text">Text.</param>
+	private void Input_OnInputText(string text)
 	{
         //Validate message
-        if (string.IsNullOrEmpty(obj))
+        if (string.IsNullOrEmpty(text))
 		{
 			return;
 		}
 
 		//Send to the networkmanager
-		((MyNetworkManager)NetworkManager.singleton).SendChatMessage(obj, ChatMessageType.Chat);
+		((MyNetworkManager)NetworkManager.singleton).SendChatMessage(text, ChatMessageType.Chat);
 	}
 
 	/// <summary>

@@ -88,11 +88,11 @@ public class MainMenuScene : GameScreen {
         StartCoroutine(GetDailyTop3());
         // Fixed at false, so the standalone objects are always shown and the mobile ones always
         // hidden.
-        bool enabled = false;
+        bool mobile = false;
         for (var i = 0; i < activeOnMobile.Length; i++)
-            activeOnMobile[i].SetActive(enabled);
+            activeOnMobile[i].SetActive(mobile);
         for (var i = 0; i < activeOnStandAlone.Length; i++)
-            activeOnStandAlone[i].SetActive(!enabled);
+            activeOnStandAlone[i].SetActive(!mobile);
 
         // Returning to the menu always resets to an offline state with no active level, whatever
         // mode was played before.

@@ -27,43 +27,43 @@ public class MapGenerator : MonoBehaviour
         cam.Render();
         RenderTexture.active = rt;
 
-        Texture2D tmp = new Texture2D(Screen.height, Screen.height);
-        tmp.ReadPixels(camRect, 0, 0, false);
-        tmp.Apply();
+        Texture2D capture = new Texture2D(Screen.height, Screen.height);
+        capture.ReadPixels(camRect, 0, 0, false);
+        capture.Apply();
 
         Color[] newColors = new Color[mapResolution * mapResolution];
         // Maps map pixels to source pixels. A 1080 source at resolution 512 gives a step of about
         // 2.11, so map pixel 100 samples source pixel 211.
-        float step = ((float)tmp.width / mapResolution);
+        float step = ((float)capture.width / mapResolution);
 
         for (int x = 0; x < mapResolution; x++)
             for (int y = 0; y < mapResolution; y++)
-                if (!smooth) newColors[y * mapResolution + x] = tmp.GetPixel((int)(x * step), (int)(y * step));
+                if (!smooth) newColors[y * mapResolution + x] = capture.GetPixel((int)(x * step), (int)(y * step));
                 else
                 {
-                    Color col = tmp.GetPixel((int)(x * step), (int)(y * step));
+                    Color col = capture.GetPixel((int)(x * step), (int)(y * step));
                     // The centre is weighted 4 and each existing neighbour 1. Interior pixels are
                     // divided by 8, edge pixels by 7 and corners by 6.
                     col *= 4;
                     float divideBy = 4;
                     if (y > 0)
                     {
-                        col += tmp.GetPixel((int)(x * step), (int)((y - 1) * step));
+                        col += capture.GetPixel((int)(x * step), (int)((y - 1) * step));
                         divideBy++;
                     }
                     if (y < (mapResolution - 1))
                     {
-                        col += tmp.GetPixel((int)(x * step), (int)((y + 1) * step));
+                        col += capture.GetPixel((int)(x * step), (int)((y + 1) * step));
                         divideBy++;
                     }
                     if (x > 0)
                     {
-                        col += tmp.GetPixel((int)((x - 1) * step), (int)(y * step));
+                        col += capture.GetPixel((int)((x - 1) * step), (int)(y * step));
                         divideBy++;
                     }
                     if (x < (mapResolution - 1))
                     {
-                        col += tmp.GetPixel((int)((x + 1) * step), (int)(y * step));
+                        col += capture.GetPixel((int)((x + 1) * step), (int)(y * step));
                         divideBy++;
                     }
 
@@ -80,7 +80,7 @@ public class MapGenerator : MonoBehaviour
         cam.targetTexture = null;
         RenderTexture.active = null;
         Destroy(rt);
-        Destroy(tmp);
+        Destroy(capture);
         cam.enabled = false;
         Destroy(generator);
         Destroy(cam.gameObject);

@@ -372,15 +372,15 @@ public class MyNetworkManager : NetworkManager
 				ProcessAdminCommand(param, client.connection);
 			}
 		}
-		ChatMessage test = new ChatMessage ();
-		test.message = msg;
-		test.type = type;
+		ChatMessage chatMessage = new ChatMessage ();
+		chatMessage.message = msg;
+		chatMessage.type = type;
 		// Set sender name for normal chat messages
 		if(playerManager != null) {
-			test.sender = playerManager.Name;
+			chatMessage.sender = playerManager.Name;
 		}
 		if (client != null) {
-			client.Send (MessageIDs.CLIENT_BROADCAST_CHAT, test);
+			client.Send (MessageIDs.CLIENT_BROADCAST_CHAT, chatMessage);
 		}
 	}
 
@@ -407,14 +407,14 @@ public class MyNetworkManager : NetworkManager
 			if(isDuplicate) continue;
 
 			for(int j=0;j<playerList.Count;j++) {
-				bool b = false;
+				bool matches = false;
 				if(isID) {
-					b = kickID == playerList[j].connectionToClient.connectionId;
+					matches = kickID == playerList[j].connectionToClient.connectionId;
 				} else {
-					b = kickName == playerList[j].Name;
+					matches = kickName == playerList[j].Name;
 				}
 
-				if(b == true) {
+				if(matches == true) {
 					if(playerList[j].IsAdmin) {
 						Debug.LogWarning("Cannot kick admin");
 					} else {
@@ -901,7 +901,7 @@ public class MyNetworkManager : NetworkManager
 		Player[] players = Configure.Instance.CurrentLevel.Players;
 		List<string> caughtPlayerNames = new List<string> ();
 		List<string> playerNames = new List<string> ();
-		int flag = 0;
+		int fishingFlags = 0;
 		// Compose names and types arrays
 		for(int i=0;i<players.Length;i++) {
 			CaughtFish[] fishes = players[i].CaughtFishes;
@@ -914,7 +914,7 @@ public class MyNetworkManager : NetworkManager
 
 			// Set fishing state sync variables
 			if(players[i].CurrentState == Player.PlayerState.Drilling || players[i].CurrentState == Player.PlayerState.Fishing) {
-				flag |= 1 << (i & 31);
+				fishingFlags |= 1 << (i & 31);
 			}
 		}
 		
@@ -925,7 +925,7 @@ public class MyNetworkManager : NetworkManager
 
 		SyncFishingStateMessage sm = new SyncFishingStateMessage ();
 		sm.playerNames = playerNames.ToArray ();
-		sm.playerFishingFlag = flag;
+		sm.playerFishingFlag = fishingFlags;
 
 		netMsg.conn.SendByChannel (MessageIDs.SYNC_CAUGHT_FISHES, fm, Channels.SYNC_CHANNEL);
 		netMsg.conn.SendByChannel(MessageIDs.SYNC_PLAYER_ANIMATIONS, sm, Channels.SYNC_CHANNEL);
@@ -1111,33 +1111,33 @@ public class MyNetworkManager : NetworkManager
 	}
 
 	public void ChangeCompetitionSettings(HostData data) {
-		int i = 0;
-		if(int.TryParse(data.season, out i) == false) {
+		int seasonIndex = 0;
+		if(int.TryParse(data.season, out seasonIndex) == false) {
 			string season = "#SEASON_"+data.season;
 			if(season == Season.Autumn.ToHashtag()) {
-				i = 0;
+				seasonIndex = 0;
 			} else if(season == Season.Spring.ToHashtag()) {
-				i = 2;
+				seasonIndex = 2;
 			} else if(season == Season.Winter.ToHashtag()) {
-				i = 1;
+				seasonIndex = 1;
 			}
 		}
 
-		int j = 0;
-		if(int.TryParse(data.dayTime, out j) == false) {
+		int timeOfDayIndex = 0;
+		if(int.TryParse(data.dayTime, out timeOfDayIndex) == false) {
 			string time = "#TIMEOFDAY_"+data.dayTime;
 			
-			if (time == TimeOfDay.Evening.ToHashtag()) 								j = 2;
-			else if (time == TimeOfDay.Noon.ToHashtag()) 							j = 1;
-			else if (time == TimeOfDay.Morning.ToHashtag()) 						j = 0;
-			else if (time == TimeOfDay.Night.ToHashtag()) 							j = 3;
+			if (time == TimeOfDay.Evening.ToHashtag()) 								timeOfDayIndex = 2;
+			else if (time == TimeOfDay.Noon.ToHashtag()) 							timeOfDayIndex = 1;
+			else if (time == TimeOfDay.Morning.ToHashtag()) 						timeOfDayIndex = 0;
+			else if (time == TimeOfDay.Night.ToHashtag()) 							timeOfDayIndex = 3;
 		}
 
 		CompetitionSetupMessage cs = new CompetitionSetupMessage () {
 			level = data.map,
-			timeOfDay = (TimeOfDay) j,
+			timeOfDay = (TimeOfDay) timeOfDayIndex,
 			competitionType = (CompetitionType)data.gameMode,
-			season = (Season)i,
+			season = (Season)seasonIndex,
 			competitionTime = int.Parse(data.time),
 			maxPlayers = data.maxPlayers,
 			fishFights = Configure.Instance.FishFights

@@ -305,12 +305,12 @@ public class ShopEquipmentPanel : EquipmentPanel
     /// Buys the gear and equips it
     /// </summary>
     /// <param name="type">Equipment type.</param>
-    /// <param name="num">Gear index number.</param>
+    /// <param name="index">Gear index number.</param>
     /// <param name="btn">Button.</param>
-    public void BuyGear(int type, int num, EquipmentButton btn)
+    public void BuyGear(int type, int index, EquipmentButton btn)
     {
         // Obtain item
-        string id = ItemManager.Instance.GetItemID(type, num);
+        string id = ItemManager.Instance.GetItemID(type, index);
         
         GearData.StoreItem item = GearData.GetItem(id);
 
@@ -335,7 +335,7 @@ public class ShopEquipmentPanel : EquipmentPanel
 			{
                 ((ShopItemButton)btn).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(delegate
 				{
-                    Configure.Instance.CurrentLevel.LocalPlayer.drill.EquipDrill(num);
+                    Configure.Instance.CurrentLevel.LocalPlayer.drill.EquipDrill(index);
                 });
             }
 
@@ -347,12 +347,12 @@ public class ShopEquipmentPanel : EquipmentPanel
     /// Buys the consumables and equips them.
     /// </summary>
     /// <param name="type">Equipment type.</param>
-    /// <param name="num">Index of consumable.</param>
+    /// <param name="index">Index of consumable.</param>
     /// <param name="btn">Button that was pressed.</param>
-	public void BuyConsumable(int type, int num, EquipmentButton btn)
+	public void BuyConsumable(int type, int index, EquipmentButton btn)
     {
         // Obtain item.
-        string id = ItemManager.Instance.GetItemID(type, num);
+        string id = ItemManager.Instance.GetItemID(type, index);
 
         GearData.StoreItem item = GearData.GetItem(id);
 

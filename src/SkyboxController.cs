@@ -19,21 +19,21 @@ public class SkyboxController : MonoBehaviour
     /// </summary>
     public static void Init(Player localPlayer)
     {
-        GameObject clouds0 = Instantiate(Resources.Load("Prefabs/Effects/MovingClouds0")) as GameObject;
-        clouds0.GetComponent<SkyboxController>().layer = 0;
+        GameObject clouds = Instantiate(Resources.Load("Prefabs/Effects/MovingClouds0")) as GameObject;
+        clouds.GetComponent<SkyboxController>().layer = 0;
 
-        clouds0 = Instantiate(Resources.Load("Prefabs/Effects/MovingClouds1")) as GameObject;
-        clouds0.GetComponent<SkyboxController>().layer = 1;
+        clouds = Instantiate(Resources.Load("Prefabs/Effects/MovingClouds1")) as GameObject;
+        clouds.GetComponent<SkyboxController>().layer = 1;
     }
 
     private void Awake()
     {
         ((MyNetworkManager)NetworkManager.singleton).gameManager.CallCmd_GetServerWeather();
         OnlineGameManager.onSkyChange += OnSkyChange;
-        var mTerrainRenderer = GetComponent<MeshRenderer>();
+        var skyRenderer = GetComponent<MeshRenderer>();
         // Per-object copy, so fading one layer does not change the shared material.
-        skyMat = Instantiate(mTerrainRenderer.material);
-        mTerrainRenderer.material = skyMat;
+        skyMat = Instantiate(skyRenderer.material);
+        skyRenderer.material = skyMat;
 
         Vector3 size = Configure.Instance.CurrentLevel.TerrainSize;
         // A zero terrain size falls back to 512.

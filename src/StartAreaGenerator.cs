@@ -94,10 +94,10 @@ public class StartAreaGenerator : MonoBehaviour {
     public void Generate(float size)
     {
         // Create Object
-        GameObject Obj = new GameObject("CHILD");
-        Obj.transform.parent = transform;
-        Obj.transform.localPosition = Vector3.up * 0.1f;
-        newRenderer = Obj.AddComponent<MeshRenderer>();
+        GameObject child = new GameObject("CHILD");
+        child.transform.parent = transform;
+        child.transform.localPosition = Vector3.up * 0.1f;
+        newRenderer = child.AddComponent<MeshRenderer>();
 
         newMesh = new Mesh();
 
@@ -150,7 +150,7 @@ public class StartAreaGenerator : MonoBehaviour {
         newRenderer.material.color = color;
 
         // Finilize
-        MeshFilter filter = Obj.AddComponent<MeshFilter>();
+        MeshFilter filter = child.AddComponent<MeshFilter>();
         filter.mesh = newMesh;
     }
 }

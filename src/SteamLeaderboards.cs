@@ -41,14 +41,14 @@ public class SteamLeaderboards : LeaderboardManager
             return null;
         } else {
             // RGBA uses four bytes per pixel, so a 32x32 avatar needs 4096 bytes.
-            byte[] array = new byte[imageWidth * imageHeight * 4];
-            ret = SteamUtils.GetImageRGBA(imageId, array, (int)(imageWidth * imageHeight )* 4);
+            byte[] rgba = new byte[imageWidth * imageHeight * 4];
+            ret = SteamUtils.GetImageRGBA(imageId, rgba, (int)(imageWidth * imageHeight )* 4);
             if (ret == false) {
                 Debug.LogError("Failed to get image rgba");
                 return null;
             }                
-            savedAvatars.Add(id, array);
-            return array;    
+            savedAvatars.Add(id, rgba);
+            return rgba;    
         }
     }
 
@@ -161,8 +161,8 @@ public class SteamLeaderboards : LeaderboardManager
 
             // The three detail ints are read back in OnDownloadScore in this same order: date, map
             // hash, fish id.
-            int[] date = new int[] { scoreUpload[0].date, Hash(scoreUpload[0].map), scoreUpload[0].fishID };
-            SteamAPICall_t call = SteamUserStats.UploadLeaderboardScore(currentLeaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, scoreUpload[0].score, date, date.Length);
+            int[] details = new int[] { scoreUpload[0].date, Hash(scoreUpload[0].map), scoreUpload[0].fishID };
+            SteamAPICall_t call = SteamUserStats.UploadLeaderboardScore(currentLeaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, scoreUpload[0].score, details, details.Length);
             callResult_ScoresUploaded = CallResult<LeaderboardScoreUploaded_t>.Create(OnUploadScore);
             callResult_ScoresUploaded.Set(call, OnUploadScore);
             // The head of the queue is removed as soon as its upload is sent, so OnUploadScore

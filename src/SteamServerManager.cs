@@ -552,7 +552,7 @@ public class SteamServerManager : LobbyManager
 
         // Internet results are filtered to this app ID and the mod dir set in CreateLobby; the LAN
         // request has no filter.
-        MatchMakingKeyValuePair_t[] appid = new MatchMakingKeyValuePair_t[] {
+        MatchMakingKeyValuePair_t[] filters = new MatchMakingKeyValuePair_t[] {
             new MatchMakingKeyValuePair_t { m_szKey = "appid", m_szValue = SteamUtils.GetAppID().ToString()},
             new MatchMakingKeyValuePair_t { m_szKey = "gamedir", m_szValue = "IceLakes"},
         };
@@ -560,7 +560,7 @@ public class SteamServerManager : LobbyManager
         m_LANServerListResponse = new ISteamMatchmakingServerListResponse(LANServerResponded, LANServerFailedToRespond, LANRefreshComplete);
 
         m_LanServerListRequest = SteamMatchmakingServers.RequestLANServerList(SteamUtils.GetAppID(), m_LANServerListResponse);
-        m_ServerListRequest = SteamMatchmakingServers.RequestInternetServerList(SteamUtils.GetAppID(), appid, 0, m_ServerListResponse);
+        m_ServerListRequest = SteamMatchmakingServers.RequestInternetServerList(SteamUtils.GetAppID(), filters, 0, m_ServerListResponse);
     }
 
     /// <summary>

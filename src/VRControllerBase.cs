@@ -68,25 +68,25 @@ public class VRControllerBase : MonoBehaviour
 
     void Awake()
     {
-        GameObject UI = null;
+        GameObject uiPrefab = null;
 
         // Picks the controller model for the running headset, with Vive as the fallback.
         if (Configure.Instance.Oculus)
         {
-            UI = UIObjectPrefab_touch;
+            uiPrefab = UIObjectPrefab_touch;
         }
         else if (Configure.Instance.WindowsVR)
         {
-            UI = UIObjectPrefab_microsoft;
+            uiPrefab = UIObjectPrefab_microsoft;
         }
         else
         {
-            UI = UIObjectPrefab_vive;
+            uiPrefab = UIObjectPrefab_vive;
         }
 
-        if (UI)
+        if (uiPrefab)
         {
-            uiObject = Instantiate(UI);
+            uiObject = Instantiate(uiPrefab);
             // Parenting before resetting local transform makes the model sit exactly on the
             // controller.
             uiObject.transform.parent = transform;
@@ -145,26 +145,26 @@ public class VRControllerBase : MonoBehaviour
     {
         if (!uiController)
             return;
-        GameObject obj = null;
+        GameObject tooltipObject = null;
         switch (tooltip)
         {
             case Tooltip.Menu:
-                obj = uiController.menuTooltip;
+                tooltipObject = uiController.menuTooltip;
                 break;
             case Tooltip.Trigger:
-                obj = uiController.triggerTooltip;
+                tooltipObject = uiController.triggerTooltip;
                 break;
             case Tooltip.PadDown:
-                obj = uiController.padDownTooltip;
+                tooltipObject = uiController.padDownTooltip;
                 break;
             case Tooltip.PadUp:
-                obj = uiController.padUpTooltip;
+                tooltipObject = uiController.padUpTooltip;
                 break;
         }
 
-        if (!obj)
+        if (!tooltipObject)
             return;
-        obj.SetActive(active);
+        tooltipObject.SetActive(active);
     }
 
 

@@ -33,7 +33,7 @@ public class LeaderboardTournamentTests
         return (got, max);
     }
 
-    static int otherPlayers = 1000;
+    static int otherPlayerId = 1000;
 
     /// <summary>Other players' catches on a stored board, each a copy of this player's entry with another name, score and fish.</summary>
     static void AddPlayers(string board, params (string name, int score, Fishes fish, bool badMap)[] players)
@@ -45,7 +45,7 @@ public class LeaderboardTournamentTests
         foreach (var p in players)
         {
             JsonNode e = mine.DeepClone();
-            e["Id"] = ++otherPlayers;
+            e["Id"] = ++otherPlayerId;
             e["Name"] = p.name;
             e["Score"] = p.score;
             e["Details"][2] = (int)p.fish;
