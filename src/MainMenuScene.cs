@@ -210,8 +210,7 @@ public class MainMenuScene : GameScreen {
 
     public void OnSingleGame() {
         Configure.Instance.IsOnline = false;
-        string level = "SingleGameSettings";
-        ScreenManager.Instance.PushScene(level, false, false);
+        ScreenManager.Instance.PushScene("SingleGameSettings", false, false);
     }
 
     public void OnOnline() {

@@ -59,7 +59,7 @@ public class MiniMap : MonoBehaviour
 			enemyMarkers = new RectTransform[ ( (MyNetworkManager) UnityEngine.Networking.NetworkManager.singleton ).matchSize - 1 ];
 			for ( int i = 0; i < enemyMarkers.Length; i++ )
 			{
-				GameObject m = (GameObject) Instantiate( enemyMarkerPrefab );
+				GameObject m = Instantiate( enemyMarkerPrefab );
 				m.transform.SetParent( locationMarker.transform.parent, false );
 				// Markers start far below the visible map so unused slots stay hidden.
 				m.transform.localPosition = Vector3.up * -10000f;
@@ -124,7 +124,7 @@ public class MiniMap : MonoBehaviour
 		// Slot 0 is skipped and left null; the loop assumes Players[0] is the local player.
 		for ( int i = 1; i < enemyMarkers.Length; i++ )
 		{
-			GameObject go = (GameObject) Instantiate( enemyMarkerPrefab );
+			GameObject go = Instantiate( enemyMarkerPrefab );
 			go.transform.SetParent( locationMarker.transform.parent, false );
 			go.transform.localPosition = Vector3.up * -10000f;
 			enemyMarkers[ i ] = go.GetComponent<RectTransform>();

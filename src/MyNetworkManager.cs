@@ -143,8 +143,7 @@ public class MyNetworkManager : NetworkManager
 			popup.input.contentType = InputField.ContentType.Password; 
 			popup.OnClose += delegate(bool ok) {
 				if(ok) {
-					string pw = popup.input.text; 
-					clientPassword = pw;
+					clientPassword = popup.input.text;
 					client.RegisterHandler(MessageIDs.SERVER_SEND_PW_RESULT, Client_ConfirmPassword);
 					client.Send(MessageIDs.CLIENT_SEND_PASSWORD, new StringMessage(clientPassword.ToHash()));
 					myConnection = netMsg.conn;
@@ -695,7 +694,7 @@ public class MyNetworkManager : NetworkManager
 		if(!IsAuthorized(conn)) return;
 		if(extraMessageReader == null) {
 			// Player returning to lobby
-			var player = Instantiate(playerPrefab) as GameObject;
+			var player = Instantiate(playerPrefab);
 			DontDestroyOnLoad(player);
 			player.transform.parent = transform;
 			NetworkServer.AddPlayerForConnection (conn, player, playerControllerId);
@@ -914,7 +913,7 @@ public class MyNetworkManager : NetworkManager
 
 			// Set fishing state sync variables
 			if(players[i].CurrentState == Player.PlayerState.Drilling || players[i].CurrentState == Player.PlayerState.Fishing) {
-				fishingFlags |= 1 << (i & 31);
+				fishingFlags |= 1 << i;
 			}
 		}
 		

@@ -168,7 +168,6 @@ public class PlayerSettingsScene : GameScreen {
         for (int i = hatsPanel.content.childCount - 1; i >= 0; i--)
             Destroy(hatsPanel.content.GetChild(i).gameObject);
         CustomizationHat[] hats = CharacterSetup.Instance.hats;
-        CharacterSetup instance = CharacterSetup.Instance;
         for (int i = 0; i < hats.Length; i++) {
             GameObject g = Instantiate<GameObject>(customizationPrefab);
             CharacterCustomizationButton b = g.GetComponent<CharacterCustomizationButton>();
@@ -181,7 +180,6 @@ public class PlayerSettingsScene : GameScreen {
         for (int i = skinsPanel.content.childCount - 1; i >= 0; i--)
             Destroy(skinsPanel.content.GetChild(i).gameObject);
         CustomizationSkin[] skins = CharacterSetup.Instance.skins;
-        CharacterSetup instance = CharacterSetup.Instance;
         for (int i = 0; i < skins.Length; i++) {
             GameObject g = Instantiate<GameObject>(customizationPrefab);
             CharacterCustomizationButton b = g.GetComponent<CharacterCustomizationButton>();
@@ -194,7 +192,6 @@ public class PlayerSettingsScene : GameScreen {
         for (int i = colorsPanel.content.childCount - 1; i >= 0; i--)
             Destroy(colorsPanel.content.GetChild(i).gameObject);
         CustomizationColor[] colors = CharacterSetup.Instance.colors;
-        CharacterSetup instance = CharacterSetup.Instance;
         for (int i = 0; i < colors.Length; i++) {
             GameObject g = Instantiate<GameObject>(colorPrefab);
             CharacterCustomizationButton cb = g.GetComponent<CharacterCustomizationButton>();
@@ -208,7 +205,6 @@ public class PlayerSettingsScene : GameScreen {
         for (int i = charmsPanel.content.childCount - 1; i >= 0; i--)
             Destroy(charmsPanel.content.GetChild(i).gameObject);
         CustomizationCharm[] charms = CharacterSetup.Instance.charms;
-        CharacterSetup instance = CharacterSetup.Instance;
         for (int i = 0; i < charms.Length; i++) {
             GameObject g = Instantiate<GameObject>(customizationPrefab);
             CharacterCustomizationButton b = g.GetComponent<CharacterCustomizationButton>();
@@ -369,7 +365,7 @@ public class PlayerSettingsScene : GameScreen {
             int amt = CaughtFishManager.Instance.GetFishCount(fish);
             float biggest = CaughtFishManager.Instance.GetFishWeightRecord(fish);
             subCategory = AddSubCategory(fishName);
-            GenerateLine(Translate.String("#WEIGHT"), string.Format(weight.FishWeight(), new object[0]), subCategory);
+            GenerateLine(Translate.String("#WEIGHT"), weight.FishWeight(), subCategory);
             GenerateLine(Translate.String("#RECORD"), biggest.FishWeight(), subCategory);
             GenerateLine(Translate.String("#AMOUNT"), amt.ToString(), subCategory);
         }

@@ -30,7 +30,7 @@ public class PopupUpdateNews : PopupScreen
 
     public void AddParagraph(string title, string text, Texture2D image, Sprite sprite)
     {
-        GameObject spawned = Instantiate(paragraphPrefab) as GameObject;
+        GameObject spawned = Instantiate(paragraphPrefab);
         spawned.transform.SetParent(contentRect, false);
         UpdateNewsContainer parag = spawned.GetComponent<UpdateNewsContainer>();
         if (image == null && sprite != null)

@@ -37,7 +37,6 @@ public class SelectedTabIndicator : MonoBehaviour
 	private IEnumerator MoveTowards(RectTransform target)
 	{
 		float timer = 0f;
-		float position = 0f;
 
 		// With a zero moveTime, dividing by moveTime would give infinity or NaN. Setting timer to
 		// 1 skips the loop and snaps straight to the target.
@@ -56,8 +55,7 @@ public class SelectedTabIndicator : MonoBehaviour
 			// The square root gives an ease-out. For example, at timer 0.25 the step is 0.5. Each
 			// frame lerps from the current position, so the motion slows further as it nears the
 			// tab.
-			position = Mathf.Sqrt(timer);
-			this.transform.position = Vector3.Lerp(this.myTrans.position, targetPos, position);
+			this.transform.position = Vector3.Lerp(this.myTrans.position, targetPos, Mathf.Sqrt(timer));
             yield return null;
         }
 

@@ -127,7 +127,7 @@ public class ShopEquipmentPanel : EquipmentPanel
         }
 
         // Setup subcategory panel for scrolling.
-        GameObject subcategory = (GameObject)GameObject.Instantiate(subcategoryPrefab);
+        GameObject subcategory = GameObject.Instantiate(subcategoryPrefab);
         SubcategoryPanel subPanel = subcategory.GetComponent<SubcategoryPanel>();
         subPanel.text.text = ItemManager.GetItemGroupName(groupType);
 
@@ -135,7 +135,7 @@ public class ShopEquipmentPanel : EquipmentPanel
         for(int i = 0; i < itemList.Count; i++)
         {
             ItemManager.Item item = itemList[i];
-            GameObject button = (GameObject)GameObject.Instantiate(buttonPrefab);
+            GameObject button = GameObject.Instantiate(buttonPrefab);
 			// The button prefab must carry a ShopItemButton, or this cast throws.
 			ShopItemButton btnScript = (ShopItemButton)button.GetComponent<EquipmentButton>();
 

@@ -17,7 +17,7 @@ public class SnowballManager : MonoBehaviour {
 
         for (int i = 0; i < snowballCount; i++)
         {
-            GameObject snowball = Instantiate(snowballPrefab) as GameObject;
+            GameObject snowball = Instantiate(snowballPrefab);
             snowball.transform.parent = transform;
             Snowball snow = snowball.GetComponent<Snowball>();
             snowballPool[i] = snow;

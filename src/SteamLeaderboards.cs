@@ -42,7 +42,7 @@ public class SteamLeaderboards : LeaderboardManager
         } else {
             // RGBA uses four bytes per pixel, so a 32x32 avatar needs 4096 bytes.
             byte[] rgba = new byte[imageWidth * imageHeight * 4];
-            ret = SteamUtils.GetImageRGBA(imageId, rgba, (int)(imageWidth * imageHeight )* 4);
+            ret = SteamUtils.GetImageRGBA(imageId, rgba, imageWidth * imageHeight * 4);
             if (ret == false) {
                 Debug.LogError("Failed to get image rgba");
                 return null;

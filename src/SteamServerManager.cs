@@ -220,7 +220,6 @@ public class SteamServerManager : LobbyManager
         // address or the configured fallback is advertised instead.
         if (networkManager.IP == "-") external_ip = GetPublicIP();
         else external_ip = networkManager.IP;
-        int port = hostData.port;
         // Friends always receive DEFAULT_PORT in the connect string, not hostData.port, which
         // matches the port given to GameServer.Init.
         string connectString = external_ip + ":" + DEFAULT_PORT;
@@ -494,7 +493,7 @@ public class SteamServerManager : LobbyManager
             Debug.Log(" - Couldn't parse array from connection message\n" + e.StackTrace);
             return;
         }
-        uint length = (uint)(buffer.Length * 1);
+        uint length = (uint)buffer.Length;
         Debug.Log("Sending P2P auth success message[" + length + "," + buffer.Length + "]");
 
         SteamGameServerNetworking.SendP2PPacket(remoteID, ConnectionMessage.ToBytes(message), length,
@@ -586,7 +585,7 @@ public class SteamServerManager : LobbyManager
         Debug.Log("trying to send p2p packet to " + (CSteamID)hosti.id);
 
         pticket = new byte[2048];
-        ticket = SteamUser.GetAuthSessionTicket(pticket, pticket.Length * 1, out ticketSize);
+        ticket = SteamUser.GetAuthSessionTicket(pticket, pticket.Length, out ticketSize);
         Debug.Log("Ticket: " + ticket + ", int:" + ticket.m_HAuthTicket);
 
         hostSteamID = (CSteamID)hosti.id;
@@ -794,8 +793,7 @@ public class SteamServerManager : LobbyManager
                 try { external_ip = GetPublicIP(); } catch { external_ip = host.ip; }
             else external_ip = networkManager.IP;
             Debug.Log("AAAAA " + networkManager.matchPort + " , BBBB " + networkManager.networkPort);
-            int port = host.port;
-            string connectString = host.ip + ":" + port;
+            string connectString = host.ip + ":" + host.port;
             SetRichPresence(KEY_PRESENCE_CONNECT, "+connect " + connectString);
         }
     }

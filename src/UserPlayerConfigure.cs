@@ -13,8 +13,7 @@ public class UserPlayerConfigure
 		// userName is always null at construction, so this always sets the translated default.
 		if (string.IsNullOrEmpty (userName))
 			userName = Translate.String ("#PLAYER");
-		PlayerInventory inventory = new PlayerInventory ();
-		UserInventory = inventory;
+		UserInventory = new PlayerInventory ();
 	}
 
 	static UserPlayerConfigure instance = null;
@@ -167,7 +166,7 @@ public class UserPlayerConfigure
 		}
 
 		// load left/right handed setting
-		LeftHanded = PlayerPrefs.GetInt ("LeftHanded", 0) == 1 ? true : false;
+		LeftHanded = PlayerPrefs.GetInt ("LeftHanded", 0) == 1;
 	}
 
 	public void OpenEverything ()
