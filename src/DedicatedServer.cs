@@ -96,7 +96,7 @@ public class DedicatedServer : MonoBehaviour
 
         //Bootstrap with a greeting and open the selected map
         System.Console.WriteLine("Ice Lakes - Dedicated Server");
-		System.Console.WriteLine("Version: 1.9.3");
+		System.Console.WriteLine("Version: " + Game.version);
 		System.Console.WriteLine("-----------------------------");
 		
 		//Hook sending and receiving chat into the server console

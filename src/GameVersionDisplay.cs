@@ -21,6 +21,6 @@ public class GameVersionDisplay : MonoBehaviour
         {
             yield return null;
         }
-        GetComponent<UnityEngine.UI.Text>().text = Translate.String("#VERSION") + ": 1.9.3";
+        GetComponent<UnityEngine.UI.Text>().text = Translate.String("#VERSION") + ": " + Game.public_version;
     }
 }

@@ -825,7 +825,7 @@ public class MyNetworkManager : NetworkManager
 
 	public void CreateHost(HostData hostData) {
 		hostData.version = Game.version_int;
-		if(hostData.gameMode == 1) {
+		if(hostData.gameMode == (int)CompetitionType.Free) {
 			hostData.time = "-";
 		}
 		localHost = hostData;
@@ -1060,7 +1060,7 @@ public class MyNetworkManager : NetworkManager
 	{
 		base.OnClientError (conn, errorCode);
         string errorString = ((NetworkError)errorCode).ToString().ToUpper();
-        if (errorCode == 0)
+        if (errorCode == (int)NetworkError.Ok)
         {
             StopClient();
             discovery.Stop();
@@ -1114,11 +1114,11 @@ public class MyNetworkManager : NetworkManager
 		if(int.TryParse(data.season, out seasonIndex) == false) {
 			string season = "#SEASON_"+data.season;
 			if(season == Season.Autumn.ToHashtag()) {
-				seasonIndex = 0;
+				seasonIndex = (int)Season.Autumn;
 			} else if(season == Season.Spring.ToHashtag()) {
-				seasonIndex = 2;
+				seasonIndex = (int)Season.Spring;
 			} else if(season == Season.Winter.ToHashtag()) {
-				seasonIndex = 1;
+				seasonIndex = (int)Season.Winter;
 			}
 		}
 
@@ -1126,10 +1126,10 @@ public class MyNetworkManager : NetworkManager
 		if(int.TryParse(data.dayTime, out timeOfDayIndex) == false) {
 			string time = "#TIMEOFDAY_"+data.dayTime;
 			
-			if (time == TimeOfDay.Evening.ToHashtag()) 								timeOfDayIndex = 2;
-			else if (time == TimeOfDay.Noon.ToHashtag()) 							timeOfDayIndex = 1;
-			else if (time == TimeOfDay.Morning.ToHashtag()) 						timeOfDayIndex = 0;
-			else if (time == TimeOfDay.Night.ToHashtag()) 							timeOfDayIndex = 3;
+			if (time == TimeOfDay.Evening.ToHashtag()) 								timeOfDayIndex = (int)TimeOfDay.Evening;
+			else if (time == TimeOfDay.Noon.ToHashtag()) 							timeOfDayIndex = (int)TimeOfDay.Noon;
+			else if (time == TimeOfDay.Morning.ToHashtag()) 						timeOfDayIndex = (int)TimeOfDay.Morning;
+			else if (time == TimeOfDay.Night.ToHashtag()) 							timeOfDayIndex = (int)TimeOfDay.Night;
 		}
 
 		CompetitionSetupMessage cs = new CompetitionSetupMessage () {

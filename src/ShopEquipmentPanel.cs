@@ -171,9 +171,8 @@ public class ShopEquipmentPanel : EquipmentPanel
 					OnGearEquip(itemType, itemIndex, btnScript);
                 });
 
-                // For type 5, while a level is active, the drill is also equipped on the local
-                // player right away.
-                if(itemType == 5 && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
+                // While a level is active, a drill is also equipped on the local player right away.
+                if(itemType == ItemManager.TYPE_DRILL && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
 				{
                     button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(delegate
                     {
@@ -329,9 +328,9 @@ public class ShopEquipmentPanel : EquipmentPanel
             // Use the item
             inventory.RemoveMoney(item.price);
 
-            // For type 5, while a level is active, a click on the newly bought drill also equips
-            // it in the running level.
-            if(type == 5 && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
+            // While a level is active, a click on a newly bought drill also equips it in the running
+            // level.
+            if(type == ItemManager.TYPE_DRILL && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
 			{
                 ((ShopItemButton)btn).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(delegate
 				{

@@ -194,7 +194,7 @@ public class SteamServerManager : LobbyManager
         EServerMode serverMode = EServerMode.eServerModeAuthenticationAndSecure;
         // Port arguments are cast to ushort, so DEFAULT_PORT and OUT_PORT must stay within 0 to
         // 65535.
-        m_bInitialized = GameServer.Init(0, AUTHENTICATION_PORT, (ushort)DEFAULT_PORT, (ushort)OUT_PORT, serverMode, "1.9.3");
+        m_bInitialized = GameServer.Init(0, AUTHENTICATION_PORT, (ushort)DEFAULT_PORT, (ushort)OUT_PORT, serverMode, Game.version);
         if (!m_bInitialized)
         {
             Debug.Log("SteamGameServer_Init call failed");
@@ -620,7 +620,7 @@ public class SteamServerManager : LobbyManager
             // this check.
             if (hostData.version != Game.version_int)
             {
-                Debug.Log("Server with different version(" + hostData.version + "), my version(1.9.3)");
+                Debug.Log("Server with different version(" + hostData.version + "), my version(" + Game.version + ")");
                 return;
             }
 

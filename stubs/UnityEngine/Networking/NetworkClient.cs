@@ -44,7 +44,7 @@ public class NetworkClient
 			{
 				isConnected = false;
 				conn.lastError = (NetworkError)e.error;
-				if (e.error != 0 && conn.lastError != NetworkError.Timeout) Dispatch(MsgType.Error, Net.ErrorBytes(e.error));
+				if (conn.lastError != NetworkError.Ok && conn.lastError != NetworkError.Timeout) Dispatch(MsgType.Error, Net.ErrorBytes(e.error));
 				ClientScene.HandleClientDisconnect(conn);
 				Dispatch(MsgType.Disconnect, null);
 			}

@@ -60,7 +60,7 @@ public static class NetworkServer
 			{
 				s_Connections[conn.connectionId] = null;
 				conn.lastError = (NetworkError)e.error;
-				if (e.error != 0 && conn.lastError != NetworkError.Timeout) Dispatch(conn, MsgType.Error, Net.ErrorBytes(e.error));
+				if (conn.lastError != NetworkError.Ok && conn.lastError != NetworkError.Timeout) Dispatch(conn, MsgType.Error, Net.ErrorBytes(e.error));
 				conn.Disconnect();
 				Dispatch(conn, MsgType.Disconnect, null);
 			}

@@ -19,7 +19,7 @@ internal sealed class Peer
 	public readonly string address;
 	public NetworkConnection conn;
 	public Peer(ConcurrentQueue<Ev> queue, string address) { m_Queue = queue; this.address = address; }
-	void Post(int kind, short type = 0, byte[] data = null, NetworkError error = 0) => m_Queue.Enqueue(new Ev { peer = this, kind = kind, type = type, data = data, error = (byte)error });
+	void Post(int kind, short type = 0, byte[] data = null, NetworkError error = NetworkError.Ok) => m_Queue.Enqueue(new Ev { peer = this, kind = kind, type = type, data = data, error = (byte)error });
 	public void Start(TcpClient accepted, int port) => new Thread(() =>
 	{
 		if ((m_Tcp = accepted) == null)
